@@ -1,0 +1,11 @@
+namespace WebApplication.Models
+{
+    public class ProductModel
+    {
+        public int id;
+        public string title;
+        public string fullDescription;
+        public int? price;
+        public string picture;
+    }
+}

@@ -1,0 +1,8 @@
+namespace WebApplication.Models
+{
+    public class UserModel
+    {
+        public string login;
+        public string pwd;
+    }
+}
