@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using System.Xml.Serialization;
-using ESRI.ArcGISExplorer.Geometry;
 
 namespace WebServices
 {

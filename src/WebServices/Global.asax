@@ -1,0 +1,1 @@
+<%@ Application Inherits="WebServices.Global" Language="C#" %>

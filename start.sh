@@ -1,0 +1,41 @@
+#!/bin/bash
+# Starts the back end on this machine: builds if needed, starts the stand-ins (stubs/, README),
+# then serves src/WebServices through fastcgi-mono-server4 behind nginx on http://127.0.0.1:8080/.
+# Stays up until stopped (Ctrl-C or a signal), and then stops all that it started.
+set -e
+cd "$(dirname "$0")"
+ROOT=$PWD RUN=$PWD/run
+mkdir -p "$RUN/nginx"
+[ -f src/WebServices/bin/WebServices.dll ] || dotnet build Backend.slnx -v q
+export MONO_IOMAP=all
+
+trap 'kill $(jobs -p) 2>/dev/null; wait' EXIT
+trap 'exit 0' INT TERM
+
+# SMTP server and SMS gateway: every message becomes a file in run/mail/new
+/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$RUN/mail" &
+
+cat > "$RUN/nginx/nginx.conf" <<CONF
+daemon off;
+pid $RUN/nginx/nginx.pid;
+error_log $RUN/nginx/error.log;
+events {}
+http {
+  access_log $RUN/nginx/access.log;
+  client_body_temp_path $RUN/nginx;
+  fastcgi_temp_path $RUN/nginx;
+  server {
+    listen 127.0.0.1:8080;
+    location / {
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param PATH_INFO "";
+      fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+      fastcgi_pass 127.0.0.1:9000;
+    }
+    root $ROOT/src/WebServices;
+  }
+}
+CONF
+fastcgi-mono-server4 /applications=/:"$ROOT/src/WebServices" /socket=tcp:127.0.0.1:9000 > "$RUN/fastcgi.log" 2>&1 &
+nginx -c "$RUN/nginx/nginx.conf" &
+wait
