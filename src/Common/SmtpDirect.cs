@@ -32,11 +32,16 @@ namespace Common
 			if (!string.IsNullOrEmpty(message.Bcc))
 				mail.Bcc.Add(message.Bcc.Replace(';', ','));
 			mail.IsBodyHtml = message.BodyFormat == System.Web.Mail.MailFormat.Html;
+			// Anhänge (Dateien) mitschicken
+			foreach (System.Web.Mail.MailAttachment attachment in message.Attachments)
+				mail.Attachments.Add(new Attachment(attachment.Filename));
 			string[] server = SmtpServer.Split(':');
 			using (SmtpClient client = new SmtpClient(server[0], server.Length > 1 ? int.Parse(server[1]) : 25))
 			{
 				client.Send(mail);
 			}
+			// gibt die Dateien der Anhänge frei
+			mail.Dispose();
 		}
 
 		/// <summary>

@@ -13,7 +13,7 @@ using Common.Exceptions;
 
 namespace WebServices
 {
-	public class MasterAdminToolWebService : Common.WebServiceBase
+	public class MasterAdminToolWebService : WebServiceBase
 	{		
 		public const String MSG_ID_MAIL_SUBJECT = "MAT_MAIL_SUBJECT_";
 		public const String MSG_ID_MAIL_BODY = "MAT_MAIL_BODY_";

@@ -15,10 +15,10 @@ namespace WebServices
 			}
 			he_login service = new he_login();
 			DS_User user = service.he_logon(auth.he_User[0].Mandant, auth.he_User[0].Name, auth.he_User[0].Password);
-			return user.he_User.Rows.Count == 1;
+			return user != null && user.he_User.Rows.Count == 1;
 		}
 
-		protected void SendErrorMail(object source, Exception ex){
+		protected static void SendErrorMail(object source, Exception ex){
 			StackTrace frame = new StackTrace(true);
 			string method = string.Empty;
 			string type = string.Empty;

@@ -640,7 +640,7 @@ namespace WebServices
 			command3.Parameters.Add("@MAX_CONTACTS", cSelected.MAX_CONTACTS);
 			command3.Parameters.Add("@MAX_DOMAINS_NEW", cSelected.MAX_DOMAINS_NEW);
 			command3.Parameters.Add("@Fremdkundennummer", cSelected.Fremdkundennummer);
-			command3.Parameters.Add("@LockState", 0);
+			command3.Parameters.AddWithValue("@LockState", 0);
 			command3.Parameters.Add("@AllowBatch", true);
 			command3.Parameters.Add("@LockDate", System.DBNull.Value);
 			command3.Parameters.Add("@ContractOwner", cSelected.IsContractOwnerNull() ? "self" : cSelected.ContractOwner);
@@ -669,8 +669,8 @@ namespace WebServices
 				string contractBoxSql = "INSERT INTO he_contract_boxes(Mandant, Kunde, Mailbox_Type, Max_Number, Is_Archiving_Checked, Is_Blackberry_Checked) VALUES (@Mandant, @Kunde, @Mailbox_Type, @Max_Number, @Is_Archiving_Checked, @Is_Blackberry_Checked)";
 				SqlCommand leCmd = new SqlCommand(contractBoxSql, conn);
 				leCmd.Transaction = trans;
-				leCmd.Parameters.Add ("@Mandant", row.Mandant);
-				leCmd.Parameters.Add ("@Kunde", row.Kunde);
+				leCmd.Parameters.Add ("@Mandant", cSelected.Mandant);
+				leCmd.Parameters.Add ("@Kunde", cSelected.Kunde);
 				leCmd.Parameters.Add ("@Mailbox_Type", row.Mailbox_Type);
 				leCmd.Parameters.Add ("@Max_Number", row.Max_Number);
 				leCmd.Parameters.Add ("@Is_Archiving_Checked", row.Is_Archiving_Checked);
