@@ -5,20 +5,22 @@
 set -e
 cd "$(dirname "$0")"
 ROOT=$PWD RUN=$PWD/run
-mkdir -p "$RUN/nginx" "$RUN/C:"   # the code's C:\ paths land in run/C: (MONO_IOMAP)
+mkdir -p "$RUN/nginx" "$RUN/C:" "$RUN/c:"   # the code's C:\ and c:\ paths land here (MONO_IOMAP)
 [ -f src/WebServices/bin/WebServices.dll -a -d stubs/Services/bin -a -d stubs/SqlServer/bin ] || dotnet build Backend.slnx -v q
 export MONO_IOMAP=all
 
+up() { for i in $(seq 240); do (echo > /dev/tcp/127.0.0.1/$1) 2>/dev/null && return; sleep 0.5; done; }
 trap 'kill $(jobs -p) 2>/dev/null; wait' EXIT
 trap 'exit 0' INT TERM
 
 # SQL Server: stubs/SqlServer on a fresh SQLite database with src/Database's schema and data
 dotnet run --no-build --project stubs/SqlServer -- "$RUN/backend.sqlite" src/Database/schema.sql src/Database/data.sql > "$RUN/sqlserver.log" 2>&1 &
-for i in $(seq 120); do grep -q listening "$RUN/sqlserver.log" && break; sleep 0.5; done
 # the outside web servers (stubs/Services), reached through the proxy that Web.config names
 dotnet run --no-build --project stubs/Services > "$RUN/services.log" 2>&1 &
 # SMTP server and SMS gateway: every message becomes a file in run/mail/new
 /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$RUN/mail" &
+
+up 1433; up 8090; up 2525
 
 cat > "$RUN/nginx/nginx.conf" <<CONF
 daemon off;
