@@ -5,7 +5,7 @@
 set -e
 cd "$(dirname "$0")"
 ROOT=$PWD RUN=$PWD/run
-mkdir -p "$RUN/nginx" "$RUN/C:" "$RUN/c:"   # the code's C:\ and c:\ paths land here (MONO_IOMAP)
+mkdir -p "$RUN/nginx" "$RUN/C:"; ln -sfn C: "$RUN/c:"   # the code's C:\ and c:\ paths land here (MONO_IOMAP)
 [ -f src/WebServices/bin/WebServices.dll -a -d stubs/Services/bin -a -d stubs/SqlServer/bin ] || dotnet build Backend.slnx -v q
 export MONO_IOMAP=all
 

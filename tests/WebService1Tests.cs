@@ -65,7 +65,7 @@ public class WebService1Tests
     [Fact]
     public void DonwLoadTbwjAsyncWritesTheArchive()
     {
-        var file = Path.Combine(Soap.Root, "run", "c:", "archive2.rar");
+        var file = Path.Combine(Soap.Root, "run", "C:", "archive2.rar");
         File.Delete(file);
         Assert.Equal("true", Soap.Result(Asmx, "DonwLoadTbwjAsync"));
         Assert.StartsWith("placeholder for 20094281036391511482.rar", File.ReadAllText(file));
