@@ -15,12 +15,14 @@ trap 'exit 0' INT TERM
 
 # SQL Server: stubs/SqlServer on a fresh SQLite database with src/Database's schema and data
 dotnet run --no-build --project stubs/SqlServer -- "$RUN/backend.sqlite" src/Database/schema.sql src/Database/data.sql > "$RUN/sqlserver.log" 2>&1 &
+# Active Directory: OpenLDAP slapd configured from stubs/ldap
+stubs/ldap/start.sh > "$RUN/ldap.log" 2>&1 &
 # the outside web servers (stubs/Services), reached through the proxy that Web.config names
 dotnet run --no-build --project stubs/Services > "$RUN/services.log" 2>&1 &
 # SMTP server and SMS gateway: every message becomes a file in run/mail/new
 /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$RUN/mail" &
 
-up 1433; up 8090; up 2525
+up 1433; up 3389; up 8090; up 2525
 
 cat > "$RUN/nginx/nginx.conf" <<CONF
 daemon off;

@@ -42,6 +42,34 @@ static class Soap
     public static string Result(string asmx, string method, params (string, object)[] args) =>
         Call(asmx, method, args).Element(Ns + method + "Result")?.Value;
 
+    /// A typed DataSet as a web method takes it: the schema of a DataSet that the service returned (like),
+    /// and a diffgram with the given rows, each a table name and its columns.
+    public static object[] DataSet(XElement like, params (string table, (string column, object value)[] columns)[] rows)
+    {
+        var schema = like.Elements().First();
+        var name = schema.Attribute("id").Value;
+        XNamespace ns = schema.Attribute("targetNamespace").Value;
+        XNamespace diffgr = "urn:schemas-microsoft-com:xml-diffgram-v1";
+        return new object[] { schema, new XElement(diffgr + "diffgram", new XElement(ns + name,
+            rows.Select(r => new XElement(ns + r.table, r.columns.Select(c => new XElement(ns + c.column, c.value)))))) };
+    }
+
+    /// The rows of a table in a DataSet that the service returned.
+    public static XElement[] Rows(XElement dataSet, string table) =>
+        dataSet.Descendants().Where(e => e.Name.LocalName == table).ToArray();
+
+    /// Seeds the directory stand-in: runs ldapadd or ldapmodify with the LDIF as the manager.
+    public static void Ldap(string tool, string ldif)
+    {
+        var info = new System.Diagnostics.ProcessStartInfo(tool, "-x -H ldap://127.0.0.1:3389/ -D CN=Administrator,DC=hosting,DC=example -w backend") { RedirectStandardInput = true };
+        using var process = System.Diagnostics.Process.Start(info);
+        process.StandardInput.Write(ldif);
+        process.StandardInput.Close();
+        process.WaitForExit();
+        if (process.ExitCode != 0)
+            throw new Exception(tool + " failed: " + process.ExitCode);
+    }
+
     /// Waits until a file in the SMTP stand-in's folder contains all the given texts, and gives its content.
     public static string WaitForMail(params string[] texts)
     {

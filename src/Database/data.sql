@@ -1,11 +1,12 @@
 -- Rows the program reads but never writes: one mandator, its operator customer,
--- one operator login and the company row. Parameters and message texts come with ParameterWebService.
+-- one operator login, the company row, and the parameters and message texts (he_parameter, he_message)
+-- that ParameterWebService reads for he_login, MasterAdminToolWebService and MailWebService.
 -- Comments never hold a semicolon.
 --
--- Mandator belvovex: customer OUs live under OU=Kunden,DC=hosting,DC=example (OU=<Kunde>,<LDAP_PFAD>),
+-- Mandator belvovex: customer OUs live under OU=belvovex,DC=hosting,DC=example (OU=<Kunde>,<LDAP_PFAD>),
 -- new customer numbers are BEL<n>, mail addresses default to hosting.example.
 INSERT INTO he_mandant (Mandant, LDAP_PFAD, LDAP_PREFIX, DefaultDomain, Store, ResourceStore)
-VALUES ('belvovex', 'OU=Kunden,DC=hosting,DC=example', 'BEL', 'hosting.example',
+VALUES ('belvovex', 'OU=belvovex,DC=hosting,DC=example', 'BEL', 'hosting.example',
     'CN=Mailbox Store (EXCH01),CN=First Storage Group,CN=InformationStore,CN=EXCH01,CN=Servers,CN=Configuration,DC=hosting,DC=example',
     'CN=Resource Store (EXCH01),CN=First Storage Group,CN=InformationStore,CN=EXCH01,CN=Servers,CN=Configuration,DC=hosting,DC=example');
 
@@ -25,3 +26,99 @@ VALUES ('belvovex', 'BEL1000', 'admin', 'admin', 'Administrator', 'Belvovex', ''
 
 -- company_id for tasks queued by he_contact and he_DistributionList (companyname = Mandant).
 INSERT INTO company (company_id, companyname) VALUES (1, 'belvovex');
+
+-- Parameters. CustomerServiceMailbox: MailWebService.sendPWD sends the LETTER channel there
+-- (the customer service posts the access data as a letter).
+INSERT INTO he_parameter (Mandant, Sprache, Name, Wert) VALUES ('*', '*', 'CustomerServiceMailbox', 'kundenservice@hosting.example');
+
+-- MAT lock mails (MasterAdminToolWebService.SendLockMail/SendLockMails): MAT_MAIL_SUBJECT_<level> and
+-- MAT_MAIL_BODY_<level> for the levels that ChangeLockState sets: 0 unlocked, 10000 locked,
+-- 2147483647 (Int32.MaxValue) locked for good. German for every language, English for 'en'.
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MAT_MAIL_SUBJECT_0', 'Ihr Hosted-Exchange-Zugang ist wieder freigeschaltet');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MAT_MAIL_BODY_0', 'Sehr geehrte Kundin, sehr geehrter Kunde,
+
+Ihr Hosted-Exchange-Zugang ist wieder freigeschaltet. Sie können Ihre Postfächer ab sofort wieder uneingeschränkt nutzen.
+
+Mit freundlichen Grüßen
+Ihr Kundenservice');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MAT_MAIL_SUBJECT_10000', 'Ihr Hosted-Exchange-Zugang wurde gesperrt');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MAT_MAIL_BODY_10000', 'Sehr geehrte Kundin, sehr geehrter Kunde,
+
+Ihr Hosted-Exchange-Zugang wurde gesperrt. Ihre Postfächer können keine E-Mails mehr senden oder empfangen. Bitte wenden Sie sich an unseren Kundenservice, damit wir den Zugang wieder freischalten können.
+
+Mit freundlichen Grüßen
+Ihr Kundenservice');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MAT_MAIL_SUBJECT_2147483647', 'Ihr Hosted-Exchange-Zugang wurde dauerhaft gesperrt');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MAT_MAIL_BODY_2147483647', 'Sehr geehrte Kundin, sehr geehrter Kunde,
+
+Ihr Hosted-Exchange-Zugang wurde dauerhaft gesperrt. Bei Fragen wenden Sie sich bitte an unseren Kundenservice.
+
+Mit freundlichen Grüßen
+Ihr Kundenservice');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', 'en', 'MAT_MAIL_SUBJECT_0', 'Your hosted Exchange account has been unlocked');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', 'en', 'MAT_MAIL_BODY_0', 'Dear customer,
+
+your hosted Exchange account has been unlocked. You can use your mailboxes again without restriction.
+
+Kind regards
+Your customer service');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', 'en', 'MAT_MAIL_SUBJECT_10000', 'Your hosted Exchange account has been locked');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', 'en', 'MAT_MAIL_BODY_10000', 'Dear customer,
+
+your hosted Exchange account has been locked. Your mailboxes can no longer send or receive mail. Please contact our customer service to have the account unlocked.
+
+Kind regards
+Your customer service');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', 'en', 'MAT_MAIL_SUBJECT_2147483647', 'Your hosted Exchange account has been locked permanently');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', 'en', 'MAT_MAIL_BODY_2147483647', 'Dear customer,
+
+your hosted Exchange account has been locked permanently. If you have any questions, please contact our customer service.
+
+Kind regards
+Your customer service');
+
+-- Access data by SMS or mail (MailWebService.sendPWD), MES_PWD_*<n> with n = the reason:
+-- 1 forgotten password, 2 access data of a new contract (ClientManager), 3 password changed by the
+-- operator (Master Admin Tool), 4 test mail (ClientManager). The SMS body gets {0} password, {1} user id.
+-- The mail body gets only {0} from the four-argument sendPWD (MAT and SOAP), but {0} and {1} from the
+-- ClientManager overload (LETTER passes two arguments, EMAIL three): so bodies 1 and 3 use {0} only,
+-- 2 and 4 use {0} and {1}. No MES_PWD_MAIL_ATT<n> rows: without one the mail goes out without attachment.
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_SMS_SUBJECT1', 'Ihr Passwort');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_SMS_BODY1', 'Ihr Passwort für Hosted Exchange (Benutzer {1}) lautet: {0}');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_SMS_SUBJECT2', 'Ihre Zugangsdaten');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_SMS_BODY2', 'Willkommen bei Hosted Exchange. Benutzer: {1} Passwort: {0}');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_SMS_SUBJECT3', 'Neues Passwort');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_SMS_BODY3', 'Ihr Passwort für Hosted Exchange (Benutzer {1}) wurde geändert. Neues Passwort: {0}');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_SMS_SUBJECT4', 'Test');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_SMS_BODY4', 'Test: Benutzer {1} Passwort {0}');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_MAIL_SUBJECT1', 'Ihr Passwort für Hosted Exchange');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_MAIL_BODY1', 'Guten Tag,
+
+Sie haben Ihr Passwort für die Verwaltung von Hosted Exchange angefordert. Es lautet: {0}
+
+Mit freundlichen Grüßen
+Ihr Kundenservice');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_MAIL_SUBJECT2', 'Ihre Zugangsdaten für Hosted Exchange');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_MAIL_BODY2', 'Guten Tag,
+
+herzlich willkommen bei Hosted Exchange. Mit diesen Daten melden Sie sich an der Verwaltung an:
+
+Benutzer: {1}
+Passwort: {0}
+
+Bitte ändern Sie das Passwort nach der ersten Anmeldung.
+
+Mit freundlichen Grüßen
+Ihr Kundenservice');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_MAIL_SUBJECT3', 'Ihr neues Passwort für Hosted Exchange');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_MAIL_BODY3', 'Guten Tag,
+
+Ihr Passwort für die Verwaltung von Hosted Exchange wurde geändert. Das neue Passwort lautet: {0}
+
+Mit freundlichen Grüßen
+Ihr Kundenservice');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_MAIL_SUBJECT4', 'Test: Zugangsdaten für Hosted Exchange');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_MAIL_BODY4', 'Dies ist eine Testnachricht.
+
+Benutzer: {1}
+Passwort: {0}');

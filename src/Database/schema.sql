@@ -1,7 +1,6 @@
 -- Tables and the view that the SQL in src/WebServices names (T-SQL for SQL Server).
 -- Plain statements, one per semicolon, no GO. Comments never hold a semicolon.
--- Not here (they come with the Common classes that use them): task queue, log,
--- parameters and message texts, UM numbers (he_um), countries.
+-- Not here (they come with the classes that use them): UM numbers (he_um), countries.
 --
 -- he_mandant: one row per mandator (read by he_login, MAT, ClientManager, never written).
 -- LDAP_PREFIX is read with (string)ExecuteScalar (he_login.asmx.cs:624).
@@ -274,3 +273,67 @@ SELECT
 FROM he_customer c
 LEFT OUTER JOIN he_user u ON u.Mandant = c.Mandant AND u.Kunde = c.Kunde
 LEFT OUTER JOIN he_customeraddress a ON a.Mandant = c.Mandant AND a.Kunde = c.Kunde;
+
+-- he_task: the task queue. Common.Task.insert() writes one row per job, Data holds the XML of the
+-- command (convertToXML). The provisioning back end (not part of this project) works off the rows with
+-- Status 0 whose TerminationDate has come and sets Status. ParentTaskID is the task that a depending
+-- task waits for (NULL for a task of its own). AdminUserId is a string ("-1" or "0"), CompanyId an int (-1).
+CREATE TABLE he_task (
+    TaskID int IDENTITY(1,1) NOT NULL,
+    ParentTaskID int NULL,
+    Action nvarchar(50) NOT NULL,
+    ObjectTyp nvarchar(100) NOT NULL,
+    racf nvarchar(255) NULL,
+    AdminUserId nvarchar(50) NULL,
+    CompanyId int NOT NULL DEFAULT -1,
+    Data nvarchar(max) NULL,
+    Message nvarchar(1024) NULL,
+    Status int NOT NULL DEFAULT 0,
+    CreationDate datetime NOT NULL,
+    TerminationDate datetime NULL,
+    PRIMARY KEY (TaskID)
+);
+
+-- he_log: the log (Common.Logging). RefID is the id the caller passes (0 so far), UserId the caller's
+-- user text. Mandant, Kunde, ObjectTyp and ObjectId are given empty by every caller so far.
+-- StateBefore and StateAfter hold the object states that MailBoxWebService passes.
+CREATE TABLE he_log (
+    LogID int IDENTITY(1,1) NOT NULL,
+    LogDate datetime NOT NULL,
+    RefID bigint NOT NULL DEFAULT 0,
+    Action nvarchar(255) NULL,
+    AttributesStart nvarchar(max) NULL,
+    AttributesEnd nvarchar(max) NULL,
+    Status nvarchar(50) NULL,
+    Message nvarchar(max) NULL,
+    Mandant nvarchar(255) NULL,
+    Kunde nvarchar(255) NULL,
+    ObjectTyp nvarchar(255) NULL,
+    ObjectId nvarchar(255) NULL,
+    UserId nvarchar(255) NULL,
+    StateBefore nvarchar(max) NULL,
+    StateAfter nvarchar(max) NULL,
+    PRIMARY KEY (LogID)
+);
+
+-- he_parameter: parameters per mandator and language (ParameterWebService.getParameter, only read).
+-- Mandant '*' and Sprache '*' are the fallback: the own mandator wins over '*', then the language
+-- ('de-DE'), its neutral form ('de'), then '*'.
+CREATE TABLE he_parameter (
+    Mandant nvarchar(50) NOT NULL DEFAULT '*',
+    Sprache nvarchar(50) NOT NULL DEFAULT '*',
+    Name nvarchar(100) NOT NULL,
+    Wert nvarchar(1024) NULL,
+    PRIMARY KEY (Mandant, Sprache, Name)
+);
+
+-- he_message: message texts (mail subjects and bodies, SMS) per mandator and language
+-- (ParameterWebService.getMessageString / GetMessageString, only read), with the same '*' fallback.
+-- Texts are String.Format templates ({0}, {1} as the caller fills them).
+CREATE TABLE he_message (
+    Mandant nvarchar(50) NOT NULL DEFAULT '*',
+    Sprache nvarchar(50) NOT NULL DEFAULT '*',
+    MessageID nvarchar(100) NOT NULL,
+    Text nvarchar(max) NULL,
+    PRIMARY KEY (Mandant, Sprache, MessageID)
+);

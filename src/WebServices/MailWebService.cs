@@ -137,7 +137,7 @@ namespace WebServices
             catch(Exception e)
             {
                 Common.Logging newLog = new Common.Logging(0,"vergessenes PWD senden",string.Empty,string.Empty,"Fehler",e.Message,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
-                this.SendErrorMail(this,e);
+                SendErrorMail(this,e);
                 return false;
             }
         }
@@ -214,7 +214,7 @@ namespace WebServices
             catch(Exception e)
             {
                 Common.Logging newLog = new Common.Logging(0,"vergessenes PWD senden",string.Empty,string.Empty,"Fehler",e.Message,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
-                this.SendErrorMail(this,e);
+                SendErrorMail(this,e);
                 return false;
             }
         }
