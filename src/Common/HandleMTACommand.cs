@@ -1,13 +1,9 @@
-using System.IO;
-using System.Xml;
-using System.Xml.Serialization;
-
 namespace Common
 {
 	/// <summary>
 	/// Auftrag des Master Admin Tools (Sperren); wird als XML in die Task-Tabelle geschrieben
 	/// </summary>
-	public class HandleMTACommand
+	public class HandleMTACommand : Command
 	{
 		public MtaAction Action { get; set; }
 
@@ -27,21 +23,5 @@ namespace Common
 		public bool ChangeAllowBatchFlag { get; set; }
 
 		public bool NewAllowBatchFlag { get; set; }
-
-		/// <summary>
-		/// Gibt den Auftrag als XML zurück (Daten der Task)
-		/// </summary>
-		public string convertToXML()
-		{
-			XmlSerializer serializer = new XmlSerializer(GetType());
-			XmlSerializerNamespaces ns = new XmlSerializerNamespaces();
-			ns.Add(string.Empty, string.Empty);
-			StringWriter text = new StringWriter();
-			using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
-			{
-				serializer.Serialize(writer, this, ns);
-			}
-			return text.ToString();
-		}
 	}
 }
