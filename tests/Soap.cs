@@ -58,6 +58,25 @@ static class Soap
     public static XElement[] Rows(XElement dataSet, string table) =>
         dataSet.Descendants().Where(e => e.Name.LocalName == table).ToArray();
 
+    /// The login context (DS_User) of a user of mandator belvovex, as a web method takes it back (auth).
+    public static object[] Auth(string name = "admin", string password = "admin") =>
+        Call("he_login.asmx", "he_logon", ("s_Mandant", "belvovex"), ("s_Name", name), ("s_Password", password)).Element(Ns + "he_logonResult").Nodes().ToArray();
+
+    /// A login context in which the client changed the password: it no longer authenticates.
+    public static object[] ForgedAuth()
+    {
+        var auth = Auth();
+        auth.OfType<XElement>().Descendants().First(e => e.Name.LocalName == "he_User").Elements().First(e => e.Name.LocalName == "Password").Value = "forged";
+        return auth;
+    }
+
+    /// The rows of a SELECT run through WebService1.GetStu: columns joined by ",", rows by ";".
+    public static string Sql(string sql) =>
+        string.Join(";", Call("WebService1.asmx", "GetStu", ("sql", sql), ("type", "Text")).Descendants("Stu").Select(r => string.Join(",", r.Elements().Select(e => e.Value))));
+
+    /// Runs an INSERT, UPDATE or DELETE through WebService1.InsertStu.
+    public static void Exec(string sql) => Result("WebService1.asmx", "InsertStu", ("sql", sql), ("type", "Text"));
+
     /// Seeds the directory stand-in: runs ldapadd or ldapmodify with the LDIF as the manager.
     public static void Ldap(string tool, string ldif)
     {

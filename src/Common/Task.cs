@@ -27,6 +27,9 @@ namespace Common
 
 		public string Message { get; set; }
 
+		/// <summary>Status, den der Aufrufer dem Auftrag gibt (z.B. "Prepared"); he_task.Status ist eine Zahl, die insert() setzt</summary>
+		public string Status { get; set; }
+
 		/// <summary>
 		/// Schreibt den Auftrag in die Task-Tabelle; das Backend führt ihn sofort aus
 		/// </summary>

@@ -122,3 +122,19 @@ INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'ME
 
 Benutzer: {1}
 Passwort: {0}');
+
+-- DV_WebServices.ValidateIPV4 and ValidateMX: the patterns for an A record (dotted IPv4 address) and an MX host name.
+INSERT INTO he_parameter (Mandant, Sprache, Name, Wert) VALUES ('*', '*', 'IPV4_REGEX', '^((25[0-5]|2[0-4][0-9]|1[0-9][0-9]|[1-9]?[0-9])\.){3}(25[0-5]|2[0-4][0-9]|1[0-9][0-9]|[1-9]?[0-9])$');
+INSERT INTO he_parameter (Mandant, Sprache, Name, Wert) VALUES ('*', '*', 'MX_REGEX', '^([A-Za-z0-9]([A-Za-z0-9-]{0,61}[A-Za-z0-9])?\.)+[A-Za-z]{2,63}$');
+
+-- createPDF.kk_StreamFormular: the three texts of each form, PDF_<type>_<n> for the types MX, MoveDomain and
+-- DeleteDomain: 1 the heading of the client box, 2 the title, 3 the order ({0} the domain). A literal \n is a line break.
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'PDF_MX_1', 'Auftraggeber (Domaininhaber)');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'PDF_MX_2', 'Auftrag zur Änderung der MX-Einträge');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'PDF_MX_3', 'Hiermit beauftrage ich, die MX-Einträge der Domain {0} auf die Mailserver von Hosted Exchange zu ändern.\n\n\n\n______________________________\nOrt, Datum, Unterschrift des Domaininhabers');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'PDF_MOVEDOMAIN_1', 'Auftraggeber (Domaininhaber)');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'PDF_MOVEDOMAIN_2', 'Auftrag zum Providerwechsel der Domain');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'PDF_MOVEDOMAIN_3', 'Hiermit beauftrage ich, die Domain {0} zu Hosted Exchange umzuziehen, und kündige sie beim bisherigen Provider.\n\n\n\n______________________________\nOrt, Datum, Unterschrift des Domaininhabers');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'PDF_DELETEDOMAIN_1', 'Auftraggeber (Domaininhaber)');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'PDF_DELETEDOMAIN_2', 'Auftrag zur Löschung der Domain');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'PDF_DELETEDOMAIN_3', 'Hiermit beauftrage ich, die Domain {0} zu löschen.\n\n\n\n______________________________\nOrt, Datum, Unterschrift des Domaininhabers');

@@ -442,7 +442,7 @@ namespace WebServices
 				// Kontaktdaten bei Dopoly aktualisieren
 				ownerHandle = this.ModifyContact (ownerHandle , requestcontact);
 
-				return true;
+				return ownerHandle == "CODE=200";
 			}
 
 			return false;
@@ -536,9 +536,9 @@ namespace WebServices
 				// kontakthandles im domainrecord setzen
 				SetDomainHandles(domainname, 
 					ownerHandle, 
-					ConfigurationSettings.AppSettings.Get("dopolyAdminCHandle"),
-					ConfigurationSettings.AppSettings.Get("dopolyTechCHandle"),
-					ConfigurationSettings.AppSettings.Get("dopolyBillingCHandle"));
+					string.Format(ConfigurationSettings.AppSettings.Get("dopolyAdminCHandle"), ownerHandle),
+					string.Format(ConfigurationSettings.AppSettings.Get("dopolyTechCHandle"), ownerHandle),
+					string.Format(ConfigurationSettings.AppSettings.Get("dopolyBillingCHandle"), ownerHandle));
 			}
 			return true;
 

@@ -5,6 +5,7 @@ using System.Web.Services;
 
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using Color = iTextSharp.text.BaseColor;
 
 using WebServices.WS_WhoIs;
 
