@@ -33,7 +33,7 @@ public class DomainTests
     static string Counters(string method, object[] auth) => string.Join(",", Soap.Call(Asmx, method, ("auth", auth)).Elements().Select(e => e.Value));
 
     static string Tasks(string objectTyp, int id) =>
-        Soap.Sql("SELECT Data FROM he_task WHERE ObjectTyp = '" + objectTyp + "' AND Data LIKE '%<Custdomainid>" + id + "</Custdomainid>%' ORDER BY TaskID");
+        Soap.Sql("SELECT Status, Data FROM he_task WHERE ObjectTyp = '" + objectTyp + "' AND Data LIKE '%<Custdomainid>" + id + "</Custdomainid>%' ORDER BY TaskID");
 
     [Fact]
     public void AddDomainStoresTheDomainOnceAndQueuesTheOrder()
@@ -120,6 +120,7 @@ public class DomainTests
         Assert.Equal("true", Call("DeleteDomain", ("auth", Soap.Auth()), ("custDomainID", id)).Value);
         Assert.Equal("killed", Status(id));
         var tasks = Tasks("DeleteDomain", id).Split(';');
+        Assert.StartsWith("Prepared,", tasks[0]);
         Assert.Contains("<Action>DeleteDomain</Action>", tasks[0]);
         Assert.Contains("<Action>DeleteAddress</Action>", tasks[1]);
 

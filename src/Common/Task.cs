@@ -27,7 +27,7 @@ namespace Common
 
 		public string Message { get; set; }
 
-		/// <summary>Status, den der Aufrufer dem Auftrag gibt (z.B. "Prepared"); he_task.Status ist eine Zahl, die insert() setzt</summary>
+		/// <summary>Status, den der Aufrufer dem Auftrag gibt (z.B. "Prepared"); sonst null</summary>
 		public string Status { get; set; }
 
 		/// <summary>
@@ -47,7 +47,7 @@ namespace Common
 				cmd.Parameters.Add("@CompanyId", SqlDbType.Int).Value = CompanyId;
 				cmd.Parameters.Add("@Data", SqlDbType.NVarChar, -1).Value = Value(Data);
 				cmd.Parameters.Add("@Message", SqlDbType.NVarChar, 1024).Value = Value(Message);
-				cmd.Parameters.Add("@Status", SqlDbType.Int).Value = 0;
+				cmd.Parameters.Add("@Status", SqlDbType.NVarChar, 50).Value = Value(Status);
 				cmd.Parameters.Add("@CreationDate", SqlDbType.DateTime).Value = now;
 				cmd.Parameters.Add("@TerminationDate", SqlDbType.DateTime).Value = now;
 				cmd.ExecuteNonQuery();

@@ -275,8 +275,9 @@ LEFT OUTER JOIN he_user u ON u.Mandant = c.Mandant AND u.Kunde = c.Kunde
 LEFT OUTER JOIN he_customeraddress a ON a.Mandant = c.Mandant AND a.Kunde = c.Kunde;
 
 -- he_task: the task queue. Common.Task.insert() writes one row per job, Data holds the XML of the
--- command (convertToXML). The provisioning back end (not part of this project) works off the rows with
--- Status 0 whose TerminationDate has come and sets Status. ParentTaskID is the task that a depending
+-- command (convertToXML). The provisioning back end (not part of this project) works off the rows
+-- whose TerminationDate has come and sets Status; a caller may queue a task with a Status of its own
+-- (e.g. Prepared). ParentTaskID is the task that a depending
 -- task waits for (NULL for a task of its own). AdminUserId is a string ("-1" or "0"), CompanyId an int (-1).
 CREATE TABLE he_task (
     TaskID int IDENTITY(1,1) NOT NULL,
@@ -288,7 +289,7 @@ CREATE TABLE he_task (
     CompanyId int NOT NULL DEFAULT -1,
     Data nvarchar(max) NULL,
     Message nvarchar(1024) NULL,
-    Status int NOT NULL DEFAULT 0,
+    Status nvarchar(50) NULL,
     CreationDate datetime NOT NULL,
     TerminationDate datetime NULL,
     PRIMARY KEY (TaskID)
