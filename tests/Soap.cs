@@ -83,6 +83,50 @@ static class Soap
             }
         return null;
     }
+
+    /// he_logon of a customer admin (default: the operator login of data.sql), the DataSet that the calls take as auth.
+    public static XElement Logon(string name = "admin", string password = "admin") =>
+        Call("he_login.asmx", "he_logon", ("s_Mandant", "belvovex"), ("s_Name", name), ("s_Password", password)).Element(Ns + "he_logonResult");
+
+    public static object[] Auth(XElement logon = null) => (logon ?? Logon()).Nodes().ToArray();
+
+    /// The rows of a query through WebService1.GetStu, columns separated by ",", rows by ";".
+    public static string Sql(string sql) =>
+        string.Join(";", Call("WebService1.asmx", "GetStu", ("sql", sql), ("type", "Text")).Descendants("Stu").Select(r => string.Join(",", r.Elements().Select(e => e.Value))));
+
+    /// Runs a statement through WebService1.InsertStu (test data).
+    public static void Exec(string sql) => Result("WebService1.asmx", "InsertStu", ("sql", sql), ("type", "Text"));
+
+    /// Like WaitForMail, but the texts are looked for in the headers and the decoded body
+    /// (Mono sends a body with other than ASCII characters in base64).
+    public static string WaitForText(params string[] texts)
+    {
+        var dir = Path.Combine(Root, "run", "mail", "new");
+        for (var i = 0; i < 100; i++, Thread.Sleep(200))
+            foreach (var file in Directory.Exists(dir) ? Directory.GetFiles(dir) : new string[0])
+            {
+                var mail = File.ReadAllText(file);
+                var split = mail.IndexOf("\n\n");
+                if (split > 0 && mail.Substring(0, split).Contains("Content-Transfer-Encoding: base64"))
+                    mail = mail.Substring(0, split + 2) + Encoding.UTF8.GetString(Convert.FromBase64String(string.Concat(mail.Substring(split).Where(c => !char.IsWhiteSpace(c)))));
+                if (texts.All(mail.Contains))
+                    return mail;
+            }
+        return null;
+    }
+
+    /// A new unique name with the prefix.
+    public static string NewName(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+    /// A new customer of the mandator belvovex (SQL, with the given he_customer columns) and its admin user
+    /// (password "secret"), logged on.
+    public static (XElement logon, string kunde) NewCustomer(string columns = "", string values = "")
+    {
+        var kunde = NewName("T").ToUpper();
+        Exec("INSERT INTO he_customer (Mandant, Kunde, Beschreibung" + columns + ") VALUES ('belvovex', '" + kunde + "', 'Testkunde'" + values + ")");
+        Exec("INSERT INTO he_user (Mandant, Kunde, Name, Password, Role) VALUES ('belvovex', '" + kunde + "', '" + kunde.ToLower() + "', 'secret', 0)");
+        return (Logon(kunde.ToLower(), "secret"), kunde);
+    }
 }
 
 class SoapFault : Exception

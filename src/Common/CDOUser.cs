@@ -93,5 +93,51 @@ namespace Common
 			}
 			return users;
 		}
+
+		/// <summary>
+		/// Sucht die Benutzer (Objektklasse user) unter der OU des Kunden (ldapBase), bei denen eines der Attribute
+		/// zum Muster passt (* ist Platzhalter; ein leeres Muster oder "*" findet alle).
+		/// Gibt eine Liste von Common.BusinessObjects.SharePointUser zurück, leer, wenn es die OU nicht gibt.
+		/// </summary>
+		public static IList FindSharePointUserByPattern(string pattern, IList attributeNames, string ldapBase)
+		{
+			string condition = string.Empty;
+			if (!string.IsNullOrEmpty(pattern) && pattern.Trim('*').Length > 0 && attributeNames != null)
+			{
+				string value = LdapDirectory.EscapeFilterValue(pattern, true);
+				foreach (string attribute in attributeNames)
+					condition += "(" + attribute.Trim() + "=" + value + ")";
+				condition = "(|" + condition + ")";
+			}
+			return FindSharePointUsers(ldapBase, "(&(objectClass=user)" + condition + ")");
+		}
+
+		/// <summary>
+		/// Der Benutzer mit der Kennung (cn) id unter der OU des Kunden (ldapBase); null, wenn es ihn nicht gibt
+		/// </summary>
+		public static Common.BusinessObjects.SharePointUser FindSharePointUserById(string ldapBase, string id)
+		{
+			ArrayList users = FindSharePointUsers(ldapBase, "(&(objectClass=user)(cn=" + LdapDirectory.EscapeFilterValue(id, false) + "))");
+			return users.Count > 0 ? (Common.BusinessObjects.SharePointUser)users[0] : null;
+		}
+
+		private static ArrayList FindSharePointUsers(string ldapBase, string filter)
+		{
+			ArrayList users = new ArrayList();
+			ArrayList results = LdapDirectory.Search(ldapBase, filter, SearchScope.Subtree, "cn", "givenName", "sn", "mail", "userPrincipalName");
+			if (results == null)
+				return users;
+			foreach (SearchResult result in results)
+			{
+				Common.BusinessObjects.SharePointUser user = new Common.BusinessObjects.SharePointUser();
+				user.UserId = LdapDirectory.GetValue(result, "cn");
+				user.FirstName = LdapDirectory.GetValue(result, "givenName");
+				user.LastName = LdapDirectory.GetValue(result, "sn");
+				user.Email = LdapDirectory.GetValue(result, "mail");
+				user.UserPrincipalName = LdapDirectory.GetValue(result, "userPrincipalName");
+				users.Add(user);
+			}
+			return users;
+		}
 	}
 }

@@ -122,3 +122,44 @@ INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'ME
 
 Benutzer: {1}
 Passwort: {0}');
+
+-- Access data of a new mobile number (ActivationWebService.RepeatActivationSMS, HostedExchangeWebService
+-- Activate and Refresh), sent by SMS: {0} the MSISDN, {1} the password.
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'AF_MSISDN_PWD_SUBJECT', 'Ihr Hosted-Exchange-Zugang');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'AF_MSISDN_PWD_BODY', 'Ihr Hosted-Exchange-Zugang ist bereit. Anmeldung mit Rufnummer {0} und Passwort {1}');
+
+-- Hosted-SharePoint orders (SharepointBestellung). HSP_CONF_MAIL_BODY: {0} Anrede, {1} Nachname, {2} Vorname,
+-- {3} Firma, {4} Position, {5} EMail, {6} Telefonnummer, {7} Fax, {8} Strasse, {9} PLZ, {10} Ort, {11} Bundesland,
+-- {12} Staat, {13} SLA, {14} TR_Name, {15} TR_InhaberName, {16} TR_InhaberEMail, {17} confirmation link.
+-- HSP_INFO_MAIL_BODY: {0} start page, {1} login, {2} password. HSP_ADMIN_MAIL_BODY: {0} to {16} as above,
+-- {17} start page, {18} login, {19} password.
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'HSP_CONF_MAIL_SUBJECT', 'Ihre Bestellung Hosted SharePoint');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'HSP_CONF_MAIL_BODY', 'Guten Tag {0} {2} {1},
+
+vielen Dank für Ihre Bestellung von Hosted SharePoint für {3}.
+Service Level: {13}
+Adresse: {8}, {9} {10}, {11}, {12}
+Telefon: {6} Fax: {7} E-Mail: {5}
+Domain: {14} (Inhaber {15}, {16})
+
+Bitte bestätigen Sie Ihre Bestellung: {17}
+
+Mit freundlichen Grüßen
+Ihr Kundenservice');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'HSP_INFO_MAIL_SUBJECT', 'Ihr Zugang zu Hosted SharePoint');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'HSP_INFO_MAIL_BODY', 'Guten Tag,
+
+Ihre Bestellung von Hosted SharePoint ist bestätigt. Sie melden sich unter {0} an.
+Benutzer: {1}
+Passwort: {2}
+
+Mit freundlichen Grüßen
+Ihr Kundenservice');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'HSP_ADMIN_MAIL_SUBJECT', 'Bestätigte Bestellung Hosted SharePoint');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'HSP_ADMIN_MAIL_BODY', 'Bestätigte Bestellung Hosted SharePoint
+Kunde: {0} {2} {1}, {4}, {3}
+E-Mail: {5} Telefon: {6} Fax: {7}
+Adresse: {8}, {9} {10}, {11}, {12}
+Service Level: {13}
+Domain: {14} (Inhaber {15}, {16})
+Zugang: {17} Benutzer {18} Passwort {19}');

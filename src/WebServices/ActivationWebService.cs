@@ -291,7 +291,7 @@ namespace WebServices
 		public void UnbindMsisdn(string msisdn, SqlConnection c, SqlTransaction t){
 			string sql = "update he_msisdn set ComPro24State=@ComproState,Mandator=@Mandator,Customer=@Customer where MSISDN=@Msisdn";
 			SqlCommand cmd = new SqlCommand(sql, c, t);
-			cmd.Parameters.Add("@ComproState", (byte)0);
+			cmd.Parameters.AddWithValue("@ComproState", (byte)0);
 			cmd.Parameters.Add("@Mandator", DBNull.Value);
 			cmd.Parameters.Add("@Customer", DBNull.Value);
 			cmd.Parameters.Add("@Msisdn", msisdn);
@@ -307,7 +307,7 @@ namespace WebServices
 
 				SqlCommand cmd = new SqlCommand(sql, conn);
 				cmd.Parameters.Add("@Msisdn", msisdn);
-				cmd.Parameters.Add("@ComPro24State", (byte)0); // unbound=0
+				cmd.Parameters.AddWithValue("@ComPro24State", (byte)0); // unbound=0
 
 				SqlDataReader r = cmd.ExecuteReader();
 

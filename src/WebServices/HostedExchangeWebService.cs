@@ -402,8 +402,8 @@ namespace WebServices {
 						activationWebservice.AlterMailboxCount(ds.he_msisdn[0].Mandator, ds.he_msisdn[0].Customer, diffCount, conn, trans);
 					}
 					else {
-						activationWebservice.IncreaseMailboxCount(ds.he_msisdn[0].Customer, ds.he_msisdn[0].Mandator, (ds.he_msisdn[0].MailboxCount * (-1)), conn, trans);
 						activationWebservice.UnbindMsisdn(ds.he_msisdn[0].MSISDN, conn, trans);
+						activationWebservice.IncreaseMailboxCount(ds.he_msisdn[0].Customer, ds.he_msisdn[0].Mandator, (ds.he_msisdn[0].MailboxCount * (-1)), conn, trans);
 					}
 				}
 
@@ -501,7 +501,7 @@ namespace WebServices {
 			insertCommand.Parameters.Add("@Msisdn", msisdn);
 			insertCommand.Parameters.Add("@Password", password);
 			insertCommand.Parameters.Add("@MailboxCount", mbxCount);
-			insertCommand.Parameters.Add("@ComPro24State", (byte)0);
+			insertCommand.Parameters.AddWithValue("@ComPro24State", (byte)0);
 			insertCommand.Parameters.Add("@TechnicalState", techState);
 			insertCommand.Parameters.Add("@Provider", provider);
 			insertCommand.ExecuteNonQuery();

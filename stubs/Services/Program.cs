@@ -9,4 +9,30 @@ var app = WebApplication.Create(args);
 app.MapGet("/uploadfiles/{name}", (string name) =>
     Results.File(Encoding.UTF8.GetBytes("placeholder for " + name + "\n"), "application/octet-stream", name));
 
+// SharePoint server (SharePoint_Server of Web.config, sharepoint.hosting.example): the admin pages that
+// Common.SharePoint.SharePointUtil reads, answered from this stand-in's own store: the server's quota templates
+// and the site collections that a test puts there (PUT /_admin/site with a <Site Url="/sites/…"> element,
+// DELETE to remove it). It creates no site by itself (the provisioning back end would) and checks no login.
+var quotas = new (string ID, string Name)[] { ("1", "500 MB"), ("2", "1 GB"), ("3", "5 GB") };
+var sites = new System.Collections.Concurrent.ConcurrentDictionary<string, System.Xml.Linq.XElement>(StringComparer.OrdinalIgnoreCase);
+var sharePoint = app.MapGroup("/_admin").RequireHost("sharepoint.hosting.example");
+IResult Xml(System.Xml.Linq.XElement e) => Results.Content(e.ToString(), "text/xml", Encoding.UTF8);
+sharePoint.MapGet("/quotas", () => Xml(new("Quotas", quotas.Select(q => new System.Xml.Linq.XElement("Quota", new System.Xml.Linq.XAttribute("ID", q.ID), new System.Xml.Linq.XAttribute("Name", q.Name))))));
+sharePoint.MapGet("/sites", () => Xml(new("Sites", sites.Keys.Order().Select(url => new System.Xml.Linq.XElement("Site", new System.Xml.Linq.XAttribute("Url", url))))));
+sharePoint.MapGet("/site", (string url, HttpRequest request) =>
+{
+    if (!sites.TryGetValue(url, out var site))
+        return Results.NotFound();
+    var answer = new System.Xml.Linq.XElement(site);
+    answer.SetAttributeValue("Url", "http://" + request.Host + url);   // absolute URL, as the server names itself
+    return Xml(answer);
+});
+sharePoint.MapPut("/site", async (HttpRequest request) =>
+{
+    var site = System.Xml.Linq.XElement.Parse(await new StreamReader(request.Body).ReadToEndAsync());
+    sites[(string)site.Attribute("Url")] = site;
+    return Results.NoContent();
+});
+sharePoint.MapDelete("/site", (string url) => { sites.TryRemove(url, out _); return Results.NoContent(); });
+
 app.Run("http://127.0.0.1:8090");
