@@ -89,9 +89,9 @@ public class ActivationTests
         var (logon, kunde) = Soap.NewCustomer();
         var msisdn = NewMsisdn();
         var aads = Authenticate(msisdn, "pw" + msisdn);
-        Soap.Rows(logon, "he_User")[0].Elements().First(e => e.Name.LocalName == "Password").Value = "wrong";
+        Soap.Set(logon, "he_User", "Password", "wrong");
         Assert.Equal("false", Soap.Result(Asmx, "BindMsisdn", ("aads", aads.Nodes().ToArray()), ("customer", Soap.Auth(logon))));
-        Soap.Rows(aads, "he_msisdn")[0].Elements().First(e => e.Name.LocalName == "Password").Value = "wrong";
+        Soap.Set(aads, "he_msisdn", "Password", "wrong");
         Assert.Equal("false", Soap.Result(Asmx, "BindMsisdn", ("aads", aads.Nodes().ToArray()), ("customer", Soap.Auth(Soap.Logon(kunde.ToLower(), "secret")))));
         Assert.Equal("0,-", Soap.Sql("SELECT ComPro24State, isnull(Customer, '-') FROM he_msisdn WHERE MSISDN = '" + msisdn + "'"));
     }
@@ -104,7 +104,7 @@ public class ActivationTests
         var text = Soap.NewName("sms");
         Assert.Equal("true", Soap.Result(Asmx, "SendSMS", ("aads", aads.Nodes().ToArray()), ("subject", "Hinweis"), ("body", text)));
         Assert.NotNull(Soap.WaitForText("To: " + msisdn + "@sms.hosting.example", text));
-        Soap.Rows(aads, "he_msisdn")[0].Elements().First(e => e.Name.LocalName == "Password").Value = "wrong";
+        Soap.Set(aads, "he_msisdn", "Password", "wrong");
         Assert.Equal("false", Soap.Result(Asmx, "SendSMS", ("aads", aads.Nodes().ToArray()), ("subject", "Hinweis"), ("body", text)));
     }
 

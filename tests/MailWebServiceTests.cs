@@ -51,7 +51,7 @@ public class MailWebServiceTests
         Assert.Equal("1", Soap.Sql("SELECT COUNT(*) FROM he_log WHERE Action = 'SMS gesendet' AND Message = '" + text + "'"));
 
         var logon = Soap.Logon();
-        Soap.Rows(logon, "he_User")[0].Elements().First(e => e.Name.LocalName == "Password").Value = "wrong";
+        Soap.Set(logon, "he_User", "Password", "wrong");
         Assert.Equal("false", Soap.Result(Asmx, "sendSMS", ("betreff", "Hinweis"), ("Message", "x"), ("number", "491705550001"), ("strLanguage", "*"), ("auth", Soap.Auth(logon))));
     }
 

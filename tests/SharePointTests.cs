@@ -175,7 +175,7 @@ public class SharePointTests
         var (logon, kunde) = Soap.NewCustomer();
         Site(kunde, "team", "Team");
         var like = Call("find", ("pattern", ""), ("auth", Soap.Auth(logon)));
-        Soap.Rows(logon, "he_User")[0].Elements().First(e => e.Name.LocalName == "Password").Value = "wrong";
+        Soap.Set(logon, "he_User", "Password", "wrong");
         Assert.Equal("false", Soap.Result(Asmx, "add", ("sharePointReference", Reference(like, "x", "1", kunde)), ("auth", Soap.Auth(logon))));
         Assert.Null(Call("find", ("pattern", ""), ("auth", Soap.Auth(logon))));
         Assert.Equal("0", Soap.Result(Asmx, "count", ("auth", Soap.Auth(logon))));

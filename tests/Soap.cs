@@ -115,14 +115,18 @@ static class Soap
         return null;
     }
 
+    /// Sets a column of the first row of a table in a DataSet that the service returned (e.g. a wrong password).
+    public static void Set(XElement dataSet, string table, string column, string value) =>
+        Rows(dataSet, table)[0].Elements().First(e => e.Name.LocalName == column).Value = value;
+
     /// A new unique name with the prefix.
     public static string NewName(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
 
     /// A new customer of the mandator belvovex (SQL, with the given he_customer columns) and its admin user
-    /// (password "secret"), logged on.
+    /// (password "secret"), logged on. Its number ends in a letter: he_login numbers new customers by the digits at the end.
     public static (XElement logon, string kunde) NewCustomer(string columns = "", string values = "")
     {
-        var kunde = NewName("T").ToUpper();
+        var kunde = NewName("T").ToUpper() + "K";
         Exec("INSERT INTO he_customer (Mandant, Kunde, Beschreibung" + columns + ") VALUES ('belvovex', '" + kunde + "', 'Testkunde'" + values + ")");
         Exec("INSERT INTO he_user (Mandant, Kunde, Name, Password, Role) VALUES ('belvovex', '" + kunde + "', '" + kunde.ToLower() + "', 'secret', 0)");
         return (Logon(kunde.ToLower(), "secret"), kunde);

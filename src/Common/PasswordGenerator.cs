@@ -12,25 +12,20 @@ namespace Common
 		private const string CHARACTERS = "abcdefghijkmnopqrstuvwxyzABCDEFGHJKLMNPQRSTUVWXYZ23456789";
 
 		/// <summary>
-		/// Gibt ein zufälliges Passwort der Länge length zurück. Die MSISDN geht nicht in das Passwort ein
-		/// (es wäre sonst aus der Nummer zu erraten); das Passwort enthält sie auch nicht.
+		/// Gibt ein zufälliges Passwort der Länge length zurück. Die MSISDN, für die es ist, geht nicht ein
+		/// (das Passwort wäre sonst aus der Nummer zu erraten).
 		/// </summary>
 		public static string GeneratePassword(string msisdn, int length)
 		{
+			byte[] bytes = new byte[length];
 			using (RandomNumberGenerator random = RandomNumberGenerator.Create())
 			{
-				while (true)
-				{
-					byte[] bytes = new byte[length];
-					random.GetBytes(bytes);
-					StringBuilder password = new StringBuilder(length);
-					foreach (byte b in bytes)
-						password.Append(CHARACTERS[b % CHARACTERS.Length]);
-					string result = password.ToString();
-					if (string.IsNullOrEmpty(msisdn) || result.IndexOf(msisdn) < 0)
-						return result;
-				}
+				random.GetBytes(bytes);
 			}
+			StringBuilder password = new StringBuilder(length);
+			foreach (byte b in bytes)
+				password.Append(CHARACTERS[b % CHARACTERS.Length]);
+			return password.ToString();
 		}
 	}
 }

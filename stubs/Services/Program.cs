@@ -11,8 +11,8 @@ app.MapGet("/uploadfiles/{name}", (string name) =>
 
 // SharePoint server (SharePoint_Server of Web.config, sharepoint.hosting.example): the admin pages that
 // Common.SharePoint.SharePointUtil reads, answered from this stand-in's own store: the server's quota templates
-// and the site collections that a test puts there (PUT /_admin/site with a <Site Url="/sites/…"> element,
-// DELETE to remove it). It creates no site by itself (the provisioning back end would) and checks no login.
+// and the site collections that a test puts there (PUT /_admin/site with a <Site Url="/sites/…"> element).
+// It creates no site by itself (the provisioning back end would) and checks no login.
 var quotas = new (string ID, string Name)[] { ("1", "500 MB"), ("2", "1 GB"), ("3", "5 GB") };
 var sites = new System.Collections.Concurrent.ConcurrentDictionary<string, System.Xml.Linq.XElement>(StringComparer.OrdinalIgnoreCase);
 var sharePoint = app.MapGroup("/_admin").RequireHost("sharepoint.hosting.example");
@@ -33,6 +33,5 @@ sharePoint.MapPut("/site", async (HttpRequest request) =>
     sites[(string)site.Attribute("Url")] = site;
     return Results.NoContent();
 });
-sharePoint.MapDelete("/site", (string url) => { sites.TryRemove(url, out _); return Results.NoContent(); });
 
 app.Run("http://127.0.0.1:8090");
