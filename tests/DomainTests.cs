@@ -137,7 +137,7 @@ public class DomainTests
         var kunde = "T" + Guid.NewGuid().ToString("N").Substring(0, 8);
         Soap.Exec("INSERT INTO he_customer (Mandant, Kunde, MAX_DOMAINS_NEW, MAX_DOMAINS_ADOPT) VALUES ('belvovex', '" + kunde + "', -1, 2)");
         Soap.Exec("INSERT INTO he_user (Mandant, Kunde, Name, Password) VALUES ('belvovex', '" + kunde + "', '" + kunde + "', 'secret')");
-        var auth = Soap.Auth(kunde, "secret");
+        var auth = Soap.Auth(Soap.Logon(kunde, "secret"));
         Add(NewDomain(), "2nd", 2, auth, kunde);
         Add(NewDomain(), "2nd", 1, auth, kunde);
         Add(NewDomain(), "3rd", 2, auth, kunde);

@@ -5,7 +5,8 @@
 // - the download server (downloads.example): a placeholder in place of each uploaded archive;
 // - the Dopoly registrar's HTTP API (api.dopoly.example/api/call, Registrar.cs): contacts and domains kept in memory;
 // - the WhoIs web service (whois.registry.example/WhoisWebService.asmx, Registrar.cs): SOAP DoWhoisQuery,
-//   answered from the registrar's domains and their owner contacts.
+//   answered from the registrar's domains and their owner contacts;
+// - the SharePoint server (sharepoint.hosting.example): the admin pages that SharePointUtil reads.
 using System.Text;
 
 var app = WebApplication.Create(args);
@@ -22,5 +23,30 @@ app.MapGet("/api/call", (HttpRequest request) =>
 // WhoIs web service (whois.registry.example): SOAP 1.1 DoWhoisQuery
 app.MapPost("/WhoisWebService.asmx", async (HttpRequest request) =>
     Results.Text(registrar.Whois(await new StreamReader(request.Body).ReadToEndAsync()), "text/xml; charset=utf-8"));
+
+// SharePoint server (SharePoint_Server of Web.config, sharepoint.hosting.example): the admin pages that
+// Common.SharePoint.SharePointUtil reads, answered from this stand-in's own store: the server's quota templates
+// and the site collections that a test puts there (PUT /_admin/site with a <Site Url="/sites/…"> element).
+// It creates no site by itself (the provisioning back end would) and checks no login.
+var quotas = new (string ID, string Name)[] { ("1", "500 MB"), ("2", "1 GB"), ("3", "5 GB") };
+var sites = new System.Collections.Concurrent.ConcurrentDictionary<string, System.Xml.Linq.XElement>(StringComparer.OrdinalIgnoreCase);
+var sharePoint = app.MapGroup("/_admin").RequireHost("sharepoint.hosting.example");
+IResult Xml(System.Xml.Linq.XElement e) => Results.Content(e.ToString(), "text/xml", Encoding.UTF8);
+sharePoint.MapGet("/quotas", () => Xml(new("Quotas", quotas.Select(q => new System.Xml.Linq.XElement("Quota", new System.Xml.Linq.XAttribute("ID", q.ID), new System.Xml.Linq.XAttribute("Name", q.Name))))));
+sharePoint.MapGet("/sites", () => Xml(new("Sites", sites.Keys.Order().Select(url => new System.Xml.Linq.XElement("Site", new System.Xml.Linq.XAttribute("Url", url))))));
+sharePoint.MapGet("/site", (string url, HttpRequest request) =>
+{
+    if (!sites.TryGetValue(url, out var site))
+        return Results.NotFound();
+    var answer = new System.Xml.Linq.XElement(site);
+    answer.SetAttributeValue("Url", "http://" + request.Host + url);   // absolute URL, as the server names itself
+    return Xml(answer);
+});
+sharePoint.MapPut("/site", async (HttpRequest request) =>
+{
+    var site = System.Xml.Linq.XElement.Parse(await new StreamReader(request.Body).ReadToEndAsync());
+    sites[(string)site.Attribute("Url")] = site;
+    return Results.NoContent();
+});
 
 app.Run("http://127.0.0.1:8090");
