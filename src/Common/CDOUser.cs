@@ -93,5 +93,21 @@ namespace Common
 			}
 			return users;
 		}
+
+		/// <summary>
+		/// Löscht den Eintrag zum DN samt den Einträgen direkt darunter (sofort, ohne Task)
+		/// </summary>
+		public static void deleteTree(string dn)
+		{
+			DirectoryEntry entry = LdapDirectory.GetEntry(dn);
+			try
+			{
+				entry.DeleteTree();
+			}
+			finally
+			{
+				LdapDirectory.Close(entry);
+			}
+		}
 	}
 }

@@ -4,6 +4,7 @@ using System.Configuration;
 using System.DirectoryServices;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Common
 {
@@ -75,7 +76,7 @@ namespace Common
 		/// Verbindung auf und wieder ab; der Abbau wirft bisweilen eine NullReferenceException, obwohl die
 		/// Suche fertig ist (vor allem bei angemeldeter Verbindung); die wird übergangen.
 		/// </summary>
-		private static void Close(IDisposable connection)
+		internal static void Close(IDisposable connection)
 		{
 			try
 			{
@@ -129,6 +130,29 @@ namespace Common
 			if (values == null || values.Count == 0 || values[0] == null)
 				return null;
 			return values[0].ToString();
+		}
+
+		/// <summary>
+		/// Schreibt die Attributtypen eines DN gross, wie das Active Directory sie liefert ("cn=x,ou=y" wird "CN=x,OU=y");
+		/// OpenLDAP gibt DN-Werte (z.B. member) mit den klein geschriebenen Namen seines Schemas zurück
+		/// </summary>
+		internal static string ToAdForm(string dn)
+		{
+			return Regex.Replace(dn, @"(^|(?<!\\),)\s*(\w+)=", m => m.Groups[1].Value + m.Groups[2].Value.ToUpperInvariant() + "=");
+		}
+
+		/// <summary>
+		/// Gibt alle Werte des Attributs eines Suchergebnisses als Texte zurück (leer, wenn es fehlt)
+		/// </summary>
+		internal static ArrayList GetValues(SearchResult result, string attribute)
+		{
+			ArrayList list = new ArrayList();
+			ResultPropertyValueCollection values = result.Properties[attribute];
+			if (values == null)
+				return list;
+			foreach (object value in values)
+				list.Add(value.ToString());
+			return list;
 		}
 	}
 }

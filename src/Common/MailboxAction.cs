@@ -10,6 +10,14 @@ namespace Common
 		/// <summary>Gruppe aller Benutzer des Kunden in die Anti-Spam-Gruppe aufnehmen</summary>
 		addMSG24Membership,
 		/// <summary>Gruppe aller Benutzer des Kunden aus der Anti-Spam-Gruppe entfernen</summary>
-		removeMSG24Membership
+		removeMSG24Membership,
+		/// <summary>Gruppe aller Benutzer eines neuen Kunden als erweiterte Verteilerliste einrichten</summary>
+		UPDATE_GROUP_EXTENDED_DISTRIBUTIONLIST,
+		/// <summary>Adressbuch-Gruppe eines neuen Kunden im Exchange anlegen</summary>
+		CREATE_GROUP,
+		/// <summary>Gruppe GRP_&lt;Kunde&gt;_ALL eines neuen Kunden im Exchange anlegen</summary>
+		CREATE_GROUP_ALL,
+		/// <summary>Gruppe aller Benutzer eines neuen Kunden im Exchange anlegen</summary>
+		CREATE_GROUP_ALLUSERS
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
 
@@ -27,32 +28,56 @@ namespace Common
 
 		public string Message { get; set; }
 
+		/// <summary>Termin: frühestens dann führt das Backend den Auftrag aus (ohne Angabe sofort)</summary>
+		public DateTime TerminationDate { get; set; } = DateTime.Now;
+
+		/// <summary>Aufträge, die erst nach diesem ausgeführt werden (ParentTaskID)</summary>
+		private readonly ArrayList dependingTasks = new ArrayList();
+
 		/// <summary>
-		/// Schreibt den Auftrag in die Task-Tabelle; das Backend führt ihn sofort aus
+		/// Hängt einen Auftrag an, der auf diesen wartet; insert() schreibt ihn mit
+		/// </summary>
+		public void AddDependingTask(Task task)
+		{
+			dependingTasks.Add(task);
+		}
+
+		/// <summary>
+		/// Schreibt den Auftrag und die von ihm abhängigen in einer Transaktion in die Task-Tabelle
 		/// </summary>
 		public void insert()
 		{
 			SqlConnection connection = Persistence.getConnection();
 			try
 			{
-				DateTime now = DateTime.Now;
-				SqlCommand cmd = new SqlCommand("INSERT INTO he_task (Action, ObjectTyp, racf, AdminUserId, CompanyId, Data, Message, Status, CreationDate, TerminationDate) VALUES (@Action, @ObjectTyp, @racf, @AdminUserId, @CompanyId, @Data, @Message, @Status, @CreationDate, @TerminationDate)", connection);
-				cmd.Parameters.Add("@Action", SqlDbType.NVarChar, 50).Value = Value(Action);
-				cmd.Parameters.Add("@ObjectTyp", SqlDbType.NVarChar, 100).Value = Value(ObjectTyp);
-				cmd.Parameters.Add("@racf", SqlDbType.NVarChar, 255).Value = Value(racf);
-				cmd.Parameters.Add("@AdminUserId", SqlDbType.NVarChar, 50).Value = Value(AdminUserId);
-				cmd.Parameters.Add("@CompanyId", SqlDbType.Int).Value = CompanyId;
-				cmd.Parameters.Add("@Data", SqlDbType.NVarChar, -1).Value = Value(Data);
-				cmd.Parameters.Add("@Message", SqlDbType.NVarChar, 1024).Value = Value(Message);
-				cmd.Parameters.Add("@Status", SqlDbType.Int).Value = 0;
-				cmd.Parameters.Add("@CreationDate", SqlDbType.DateTime).Value = now;
-				cmd.Parameters.Add("@TerminationDate", SqlDbType.DateTime).Value = now;
-				cmd.ExecuteNonQuery();
+				SqlTransaction transaction = connection.BeginTransaction();
+				insert(connection, transaction, null);
+				transaction.Commit();
 			}
 			finally
 			{
 				Persistence.returnConnection(connection);
 			}
+		}
+
+		private void insert(SqlConnection connection, SqlTransaction transaction, object parentTaskId)
+		{
+			DateTime now = DateTime.Now;
+			SqlCommand cmd = new SqlCommand("INSERT INTO he_task (ParentTaskID, Action, ObjectTyp, racf, AdminUserId, CompanyId, Data, Message, Status, CreationDate, TerminationDate) VALUES (@ParentTaskID, @Action, @ObjectTyp, @racf, @AdminUserId, @CompanyId, @Data, @Message, @Status, @CreationDate, @TerminationDate); SELECT SCOPE_IDENTITY()", connection, transaction);
+			cmd.Parameters.Add("@ParentTaskID", SqlDbType.Int).Value = parentTaskId ?? DBNull.Value;
+			cmd.Parameters.Add("@Action", SqlDbType.NVarChar, 50).Value = Value(Action);
+			cmd.Parameters.Add("@ObjectTyp", SqlDbType.NVarChar, 100).Value = Value(ObjectTyp);
+			cmd.Parameters.Add("@racf", SqlDbType.NVarChar, 255).Value = Value(racf);
+			cmd.Parameters.Add("@AdminUserId", SqlDbType.NVarChar, 50).Value = Value(AdminUserId);
+			cmd.Parameters.Add("@CompanyId", SqlDbType.Int).Value = CompanyId;
+			cmd.Parameters.Add("@Data", SqlDbType.NVarChar, -1).Value = Value(Data);
+			cmd.Parameters.Add("@Message", SqlDbType.NVarChar, 1024).Value = Value(Message);
+			cmd.Parameters.Add("@Status", SqlDbType.Int).Value = 0;
+			cmd.Parameters.Add("@CreationDate", SqlDbType.DateTime).Value = now;
+			cmd.Parameters.Add("@TerminationDate", SqlDbType.DateTime).Value = TerminationDate;
+			int taskId = Convert.ToInt32(cmd.ExecuteScalar());
+			foreach (Task task in dependingTasks)
+				task.insert(connection, transaction, taskId);
 		}
 
 		private static object Value(string s)
