@@ -122,3 +122,22 @@ INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'ME
 
 Benutzer: {1}
 Passwort: {0}');
+
+-- he_util: the admin pages' URLs start with INTERN_LINK (cut off to get he_links.Pfad),
+-- EXTERN_LINK is put before he_links.Link.
+INSERT INTO he_parameter (Mandant, Sprache, Name, Wert) VALUES ('*', '*', 'INTERN_LINK', 'https://admin.hosting.example/');
+INSERT INTO he_parameter (Mandant, Sprache, Name, Wert) VALUES ('*', '*', 'EXTERN_LINK', 'https://www.hosting.example/');
+
+-- Links and menu items of the start page, German and for every other language ('*').
+INSERT INTO he_links (Mandant, Sprache, Pfad, Pos, Text, Link, ImageUrl, Inhalt, IsMenuItem) VALUES ('*', 'de', 'Default.aspx', 1, 'Hilfe', 'hilfe.html', NULL, NULL, 0);
+INSERT INTO he_links (Mandant, Sprache, Pfad, Pos, Text, Link, ImageUrl, Inhalt, IsMenuItem) VALUES ('*', 'de', 'Default.aspx', 2, 'Postfächer', 'Mailboxes.aspx', 'img/mailbox.gif', 'Postfächer verwalten', 1);
+INSERT INTO he_links (Mandant, Sprache, Pfad, Pos, Text, Link, ImageUrl, Inhalt, IsMenuItem) VALUES ('*', '*', 'Default.aspx', 1, 'Help', 'help.html', NULL, NULL, 0);
+INSERT INTO he_links (Mandant, Sprache, Pfad, Pos, Text, Link, ImageUrl, Inhalt, IsMenuItem) VALUES ('*', '*', 'Default.aspx', 2, 'Mailboxes', 'Mailboxes.aspx', 'img/mailbox.gif', 'Manage mailboxes', 1);
+
+-- UI texts (he_control): the controls with texts, and the texts of the login page.
+INSERT INTO he_control (Control, Property) VALUES ('lblTitle', 'Text');
+INSERT INTO he_control (Control, Property) VALUES ('btnLogin', 'Text');
+INSERT INTO he_settings_control (Sprache, Page, Control, Property, Inhalt, Mandant) VALUES ('de', 'Login.aspx', 'lblTitle', 'Text', 'Anmeldung', '*');
+INSERT INTO he_settings_control (Sprache, Page, Control, Property, Inhalt, Mandant) VALUES ('de', 'Login.aspx', 'btnLogin', 'Text', 'Anmelden', '*');
+INSERT INTO he_settings_control (Sprache, Page, Control, Property, Inhalt, Mandant) VALUES ('en', 'Login.aspx', 'lblTitle', 'Text', 'Login', '*');
+INSERT INTO he_settings_control (Sprache, Page, Control, Property, Inhalt, Mandant) VALUES ('en', 'Login.aspx', 'btnLogin', 'Text', 'Log in', '*');

@@ -64,7 +64,7 @@ namespace WebServices
 			}
 			catch(Exception e)
 			{
-				this.SendErrorMail(this,e);
+				SendErrorMail(this,e);
 				throw e;
 			}
 			return true;
@@ -120,7 +120,7 @@ namespace WebServices
 			}
 			catch(Exception e)
 			{
-				this.SendErrorMail(this,e);
+				SendErrorMail(this,e);
 				throw e;
 			}
 		}
@@ -157,7 +157,7 @@ namespace WebServices
 			}
 			catch(Exception e)
 			{
-				this.SendErrorMail(this,e);
+				SendErrorMail(this,e);
 				throw e;
 			}
 		}
@@ -182,7 +182,7 @@ namespace WebServices
 			}
 			catch(Exception e)
 			{
-				this.SendErrorMail(this,e);
+				SendErrorMail(this,e);
 				throw e;
 			}
 			
@@ -221,7 +221,7 @@ namespace WebServices
 			}
 			catch(Exception e)
 			{
-				this.SendErrorMail(this,e);
+				SendErrorMail(this,e);
 				throw e;
 			}
 
@@ -250,7 +250,7 @@ namespace WebServices
 			}
 			catch(Exception e)
 			{
-				this.SendErrorMail(this,e);
+				SendErrorMail(this,e);
 				throw e;				
 			}
 			finally
@@ -283,7 +283,7 @@ namespace WebServices
 			}
 			catch(Exception e)
 			{
-				this.SendErrorMail(this,e);
+				SendErrorMail(this,e);
 				throw e;
 			}
 			finally
@@ -310,7 +310,7 @@ namespace WebServices
 			}
 			catch(Exception e)
 			{
-				this.SendErrorMail(this,e);
+				SendErrorMail(this,e);
 				throw e;
 			}
 			finally

@@ -154,7 +154,7 @@ namespace WebServices
 			}
 			catch(Exception e)
 			{
-				this.SendErrorMail(this,e);
+				SendErrorMail(this,e);
 				return false;
 			}
 		}
