@@ -70,6 +70,45 @@ static class Soap
             throw new Exception(tool + " failed: " + process.ExitCode);
     }
 
+    /// SQL on the program's database through WebService1: the rows of a query (columns joined by ",", rows by ";").
+    public static string Sql(string sql) =>
+        string.Join(";", Call("WebService1.asmx", "GetStu", ("sql", sql), ("type", "Text")).Descendants("Stu").Select(r => string.Join(",", r.Elements().Select(e => e.Value))));
+
+    /// SQL that changes the program's database, through WebService1.
+    public static void Exec(string sql) => Result("WebService1.asmx", "InsertStu", ("sql", sql), ("type", "Text"));
+
+    /// A customer of mandator belvovex of the test's own, with the given limits and an admin user whose name is the
+    /// customer number (password "secret"); with ou also its OU in the directory. Gives the customer number.
+    public static string NewCustomer(int maxContacts = -1, int maxLists = -1, bool ou = true)
+    {
+        var kunde = "T" + Guid.NewGuid().ToString("N").Substring(0, 9).ToUpper();
+        Exec($"INSERT INTO he_customer (Mandant, Kunde, Beschreibung, MAX_CONTACTS, MAX_DISTRIBUTION_LISTS) VALUES ('belvovex', '{kunde}', 'Kunde {kunde}', {maxContacts}, {maxLists})");
+        Exec($"INSERT INTO he_user (Mandant, Kunde, Name, Password) VALUES ('belvovex', '{kunde}', '{kunde}', 'secret')");
+        if (ou)
+            Ldap("ldapadd", $"dn: OU={kunde},OU=belvovex,DC=hosting,DC=example\nobjectClass: top\nobjectClass: organizationalUnit\nou: {kunde}\n");
+        return kunde;
+    }
+
+    /// The login context (DS_User) of a user of mandator belvovex, as a web method takes it back (auth).
+    public static object[] Auth(string name, string password = "secret") =>
+        Call("he_login.asmx", "he_logon", ("s_Mandant", "belvovex"), ("s_Name", name), ("s_Password", password)).Element(Ns + "he_logonResult").Nodes().ToArray();
+
+    /// The values of a column in the rows of a table in a DataSet that the service returned.
+    public static string[] Values(XElement dataSet, string table, string column) =>
+        Rows(dataSet, table).Select(r => r.Elements().FirstOrDefault(e => e.Name.LocalName == column)?.Value).ToArray();
+
+    /// The entries of the directory stand-in under the DN (ldapsearch with scope base, one or sub) as LDIF; "" if there is none.
+    public static string LdapSearch(string dn, string scope = "base")
+    {
+        var info = new System.Diagnostics.ProcessStartInfo("ldapsearch") { RedirectStandardOutput = true };
+        foreach (var arg in new[] { "-x", "-LLL", "-o", "ldif-wrap=no", "-H", "ldap://127.0.0.1:3389/", "-s", scope, "-b", dn })
+            info.ArgumentList.Add(arg);
+        using var process = System.Diagnostics.Process.Start(info);
+        var output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        return output;
+    }
+
     /// Waits until a file in the SMTP stand-in's folder contains all the given texts, and gives its content.
     public static string WaitForMail(params string[] texts)
     {
