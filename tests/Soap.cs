@@ -54,9 +54,16 @@ static class Soap
             rows.Select(r => new XElement(ns + r.table, r.columns.Select(c => new XElement(ns + c.column, c.value)))))) };
     }
 
-    /// The rows of a table in a DataSet that the service returned.
+    /// The rows of a table in a DataSet that the service returned (not the before-images of changed rows in the diffgram).
     public static XElement[] Rows(XElement dataSet, string table) =>
-        dataSet.Descendants().Where(e => e.Name.LocalName == table).ToArray();
+        dataSet.Descendants().Where(e => e.Name.LocalName == table && e.Parent.Name.LocalName != "before").ToArray();
+
+    /// Runs SQL on the database through WebService1.GetStu: the rows joined by ";", their columns by ",".
+    public static string Sql(string sql) =>
+        string.Join(";", Call("WebService1.asmx", "GetStu", ("sql", sql), ("type", "Text")).Descendants("Stu").Select(r => string.Join(",", r.Elements().Select(e => e.Value))));
+
+    /// Runs an SQL statement that changes the database through WebService1.InsertStu.
+    public static void Exec(string sql) => Call("WebService1.asmx", "InsertStu", ("sql", sql), ("type", "Text"));
 
     /// Seeds the directory stand-in: runs ldapadd or ldapmodify with the LDIF as the manager.
     public static void Ldap(string tool, string ldif)

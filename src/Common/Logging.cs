@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
+using System.IO;
+using System.Xml.Serialization;
 
 namespace Common
 {
@@ -10,6 +12,9 @@ namespace Common
 	/// </summary>
 	public class Logging
 	{
+		/// <summary>Status eines fehlgeschlagenen Vorgangs</summary>
+		public const string STATUS_ERROR = "Fehler";
+
 		private readonly long id;
 		private readonly string action;
 		private readonly string attributesStart;
@@ -21,6 +26,8 @@ namespace Common
 		private readonly string objectTyp;
 		private readonly string objectId;
 		private readonly string userId;
+		private readonly object stateBefore;
+		private readonly object stateAfter;
 
 		/// <summary>
 		/// Legt den Eintrag an und schreibt ihn sofort (die Aufrufer verwenden das Objekt nicht weiter).
@@ -51,6 +58,28 @@ namespace Common
 		}
 
 		/// <summary>
+		/// Legt den Eintrag mit den Zuständen des Objekts vor und nach dem Vorgang an (z.B. Common.User; null erlaubt);
+		/// der Aufrufer schreibt ihn mit insert()
+		/// </summary>
+		public Logging(long id, string action, string attributesStart, string attributesEnd, string status, string message,
+			string mandant, string kunde, string objectTyp, string objectId, string userId, object stateBefore, object stateAfter)
+		{
+			this.id = id;
+			this.action = action;
+			this.attributesStart = attributesStart;
+			this.attributesEnd = attributesEnd;
+			this.status = status;
+			this.message = message;
+			this.mandant = mandant;
+			this.kunde = kunde;
+			this.objectTyp = objectTyp;
+			this.objectId = objectId;
+			this.userId = userId;
+			this.stateBefore = stateBefore;
+			this.stateAfter = stateAfter;
+		}
+
+		/// <summary>
 		/// Schreibt den Eintrag in die Tabelle he_log
 		/// </summary>
 		public void insert()
@@ -58,7 +87,7 @@ namespace Common
 			SqlConnection connection = Persistence.getConnection();
 			try
 			{
-				SqlCommand cmd = new SqlCommand("INSERT INTO he_log (LogDate, RefID, Action, AttributesStart, AttributesEnd, Status, Message, Mandant, Kunde, ObjectTyp, ObjectId, UserId) VALUES (@LogDate, @RefID, @Action, @AttributesStart, @AttributesEnd, @Status, @Message, @Mandant, @Kunde, @ObjectTyp, @ObjectId, @UserId)", connection);
+				SqlCommand cmd = new SqlCommand("INSERT INTO he_log (LogDate, RefID, Action, AttributesStart, AttributesEnd, Status, Message, Mandant, Kunde, ObjectTyp, ObjectId, UserId, StateBefore, StateAfter) VALUES (@LogDate, @RefID, @Action, @AttributesStart, @AttributesEnd, @Status, @Message, @Mandant, @Kunde, @ObjectTyp, @ObjectId, @UserId, @StateBefore, @StateAfter)", connection);
 				cmd.Parameters.Add("@LogDate", SqlDbType.DateTime).Value = DateTime.Now;
 				cmd.Parameters.Add("@RefID", SqlDbType.BigInt).Value = id;
 				cmd.Parameters.Add("@Action", SqlDbType.NVarChar, 255).Value = Value(action);
@@ -71,12 +100,26 @@ namespace Common
 				cmd.Parameters.Add("@ObjectTyp", SqlDbType.NVarChar, 255).Value = Value(objectTyp);
 				cmd.Parameters.Add("@ObjectId", SqlDbType.NVarChar, 255).Value = Value(objectId);
 				cmd.Parameters.Add("@UserId", SqlDbType.NVarChar, 255).Value = Value(userId);
+				cmd.Parameters.Add("@StateBefore", SqlDbType.NVarChar, -1).Value = Value(ToXml(stateBefore));
+				cmd.Parameters.Add("@StateAfter", SqlDbType.NVarChar, -1).Value = Value(ToXml(stateAfter));
 				cmd.ExecuteNonQuery();
 			}
 			finally
 			{
 				Persistence.returnConnection(connection);
 			}
+		}
+
+		/// <summary>
+		/// Zustand eines Objekts als XML (null bleibt null)
+		/// </summary>
+		private static string ToXml(object state)
+		{
+			if (state == null)
+				return null;
+			StringWriter text = new StringWriter();
+			new XmlSerializer(state.GetType()).Serialize(text, state);
+			return text.ToString();
 		}
 
 		private static object Value(string s)

@@ -10,6 +10,24 @@ namespace Common
 		/// <summary>Gruppe aller Benutzer des Kunden in die Anti-Spam-Gruppe aufnehmen</summary>
 		addMSG24Membership,
 		/// <summary>Gruppe aller Benutzer des Kunden aus der Anti-Spam-Gruppe entfernen</summary>
-		removeMSG24Membership
+		removeMSG24Membership,
+		/// <summary>Postfach anlegen</summary>
+		Create,
+		/// <summary>Postfach ändern (Daten, Dienste, Adressen oder Kennwort)</summary>
+		Modify,
+		/// <summary>Postfach löschen</summary>
+		Delete,
+		/// <summary>Kalenderfreigaben des Postfachs setzen</summary>
+		ModifyCalendarPermissions,
+		/// <summary>Kollegenberechtigungen (Stellvertreter) des Postfachs setzen</summary>
+		ModifyColleagueAuthorizations,
+		/// <summary>Ressourcen-Postfach anlegen</summary>
+		CreateResource,
+		/// <summary>Ressourcen-Postfach ändern</summary>
+		ModifyResource,
+		/// <summary>Ressourcen-Postfach löschen</summary>
+		DeleteResource,
+		/// <summary>Berechtigungen auf ein Ressourcen-Postfach setzen</summary>
+		ModifyResourcePermissions
 	}
 }

@@ -122,3 +122,8 @@ INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'ME
 
 Benutzer: {1}
 Passwort: {0}');
+
+-- Countries of mailboxes (he_country). MailBoxWebService gives every mailbox Common.CountryConsts.DEFAULT_COUNTRY_ID = 1.
+INSERT INTO he_country (CountryID, IsoCode, CountryCode, Description) VALUES (1, 'DE', 276, 'Deutschland');
+INSERT INTO he_country (CountryID, IsoCode, CountryCode, Description) VALUES (2, 'AT', 40, 'Österreich');
+INSERT INTO he_country (CountryID, IsoCode, CountryCode, Description) VALUES (3, 'CH', 756, 'Schweiz');

@@ -1,6 +1,6 @@
 -- Tables and the view that the SQL in src/WebServices names (T-SQL for SQL Server).
 -- Plain statements, one per semicolon, no GO. Comments never hold a semicolon.
--- Not here (they come with the classes that use them): UM numbers (he_um), countries.
+-- Not here (they come with the classes that use them): UM numbers (he_um).
 --
 -- he_mandant: one row per mandator (read by he_login, MAT, ClientManager, never written).
 -- LDAP_PREFIX is read with (string)ExecuteScalar (he_login.asmx.cs:624).
@@ -336,4 +336,14 @@ CREATE TABLE he_message (
     MessageID nvarchar(100) NOT NULL,
     Text nvarchar(max) NULL,
     PRIMARY KEY (Mandant, Sprache, MessageID)
+);
+
+-- he_country: countries for the directory attributes c, countryCode and co of a mailbox
+-- (Common.BusinessObjects.Country.findCountryById, only read). CountryCode is ISO 3166 numeric, read with GetInt32.
+CREATE TABLE he_country (
+    CountryID int NOT NULL,
+    IsoCode nvarchar(2) NOT NULL,
+    CountryCode int NOT NULL,
+    Description nvarchar(100) NOT NULL,
+    PRIMARY KEY (CountryID)
 );

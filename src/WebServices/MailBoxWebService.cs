@@ -79,7 +79,7 @@ namespace WebServices
 					iCurMailboxCount = Common.CDOUser.getCurrentMailboxCount(string.Format(@"OU={0},{1}", auth.he_customer[0].Kunde, auth.he_mandant[0].LDAP_PFAD));
 				}
 				
-				return iCurMailboxCount >= iMaxMailbox;
+				return iMaxMailbox != -1 && iCurMailboxCount >= iMaxMailbox;
 			}
 			catch (Exception e)
 			{
