@@ -252,7 +252,7 @@ namespace WebServices
 					"on u.Mandant=c.Mandant and u.Kunde=c.Kunde " +
 					"left outer join he_msisdn m " +
 					"on u.mandant=m.mandator and u.kunde=m.customer " +
-					"where " +
+					"where u.Mandant=@Mandator and " +
 					" (m.MSISDN like @SEARCHER or " +
 					" u.MobilePhone like @SEARCHER) " +
 					"group by u.mandant, u.kunde, u.name, u.password, u.nachname, u.vorname, u.MobilePhone, u.email, u.role, u.hasloggedin, u.failedlogins, c.Beschreibung " + 
