@@ -11,7 +11,8 @@ public class MailBoxTests
     const string Store = "CN=Mailbox Store (EXCH01),CN=First Storage Group,CN=InformationStore,CN=EXCH01,CN=Servers,CN=Configuration,DC=hosting,DC=example";
     const string Date = "2024-03-01T00:00:00";
 
-    static string NewKunde() => "MB" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+    /// Letters only: he_login numbers new customers on from the digits that customer numbers end in.
+    static string NewKunde() => "MB" + new string(Guid.NewGuid().ToString("N").Substring(0, 8).Select(c => (char)('A' + Convert.ToInt32(c.ToString(), 16))).ToArray());
 
     /// The customer's rows (he_customer, its admin, contract boxes Basic 1 and Premium 2), its OU with the given mailboxes
     /// (cn and further LDIF lines) in the directory, and the admin's logon context.
