@@ -54,9 +54,9 @@ static class Soap
             rows.Select(r => new XElement(ns + r.table, r.columns.Select(c => new XElement(ns + c.column, c.value)))))) };
     }
 
-    /// The rows of a table in a DataSet that the service returned.
+    /// The rows of a table in a DataSet that the service returned (not the before-images of changed rows in the diffgram).
     public static XElement[] Rows(XElement dataSet, string table) =>
-        dataSet.Descendants().Where(e => e.Name.LocalName == table).ToArray();
+        dataSet.Descendants().Where(e => e.Name.LocalName == table && e.Parent.Name.LocalName != "before").ToArray();
 
     /// A login context in which the client changed the password: it no longer authenticates.
     public static object[] ForgedAuth()

@@ -18,6 +18,24 @@ namespace Common
 		/// <summary>Gruppe GRP_&lt;Kunde&gt;_ALL eines neuen Kunden im Exchange anlegen</summary>
 		CREATE_GROUP_ALL,
 		/// <summary>Gruppe aller Benutzer eines neuen Kunden im Exchange anlegen</summary>
-		CREATE_GROUP_ALLUSERS
+		CREATE_GROUP_ALLUSERS,
+		/// <summary>Postfach anlegen</summary>
+		Create,
+		/// <summary>Postfach ändern (Daten, Dienste, Adressen oder Kennwort)</summary>
+		Modify,
+		/// <summary>Postfach löschen</summary>
+		Delete,
+		/// <summary>Kalenderfreigaben des Postfachs setzen</summary>
+		ModifyCalendarPermissions,
+		/// <summary>Kollegenberechtigungen (Stellvertreter) des Postfachs setzen</summary>
+		ModifyColleagueAuthorizations,
+		/// <summary>Ressourcen-Postfach anlegen</summary>
+		CreateResource,
+		/// <summary>Ressourcen-Postfach ändern</summary>
+		ModifyResource,
+		/// <summary>Ressourcen-Postfach löschen</summary>
+		DeleteResource,
+		/// <summary>Berechtigungen auf ein Ressourcen-Postfach setzen</summary>
+		ModifyResourcePermissions
 	}
 }

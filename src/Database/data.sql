@@ -198,3 +198,8 @@ INSERT INTO he_settings_control (Sprache, Page, Control, Property, Inhalt, Manda
 INSERT INTO he_settings_control (Sprache, Page, Control, Property, Inhalt, Mandant) VALUES ('de', 'Login.aspx', 'btnLogin', 'Text', 'Anmelden', '*');
 INSERT INTO he_settings_control (Sprache, Page, Control, Property, Inhalt, Mandant) VALUES ('en', 'Login.aspx', 'lblTitle', 'Text', 'Login', '*');
 INSERT INTO he_settings_control (Sprache, Page, Control, Property, Inhalt, Mandant) VALUES ('en', 'Login.aspx', 'btnLogin', 'Text', 'Log in', '*');
+
+-- Countries of mailboxes (he_country). MailBoxWebService gives every mailbox Common.CountryConsts.DEFAULT_COUNTRY_ID = 1.
+INSERT INTO he_country (CountryID, IsoCode, CountryCode, Description) VALUES (1, 'DE', 276, 'Deutschland');
+INSERT INTO he_country (CountryID, IsoCode, CountryCode, Description) VALUES (2, 'AT', 40, 'Österreich');
+INSERT INTO he_country (CountryID, IsoCode, CountryCode, Description) VALUES (3, 'CH', 756, 'Schweiz');
