@@ -35,18 +35,8 @@ namespace Common
 		/// </summary>
 		public Logging(long id, string action, string attributesStart, string attributesEnd, string status, string message,
 			string mandant, string kunde, string objectTyp, string objectId, string userId)
+			: this(id, action, attributesStart, attributesEnd, status, message, mandant, kunde, objectTyp, objectId, userId, null, null)
 		{
-			this.id = id;
-			this.action = action;
-			this.attributesStart = attributesStart;
-			this.attributesEnd = attributesEnd;
-			this.status = status;
-			this.message = message;
-			this.mandant = mandant;
-			this.kunde = kunde;
-			this.objectTyp = objectTyp;
-			this.objectId = objectId;
-			this.userId = userId;
 			try
 			{
 				insert();
