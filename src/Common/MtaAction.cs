@@ -6,6 +6,8 @@ namespace Common
 	public enum MtaAction
 	{
 		/// <summary>Sperrstufe eines Kunden oder Benutzers setzen</summary>
-		changeLockState
+		changeLockState,
+		/// <summary>Daten eines gelöschten Vertrags (ClientManager) beim Provisioning entfernen</summary>
+		deleteContractData
 	}
 }

@@ -1,6 +1,7 @@
 -- Rows the program reads but never writes: one mandator, its operator customer,
--- one operator login, the company row, and the parameters and message texts (he_parameter, he_message)
--- that ParameterWebService reads for he_login, MasterAdminToolWebService and MailWebService.
+-- one operator login, one contract manager login, the pool of UM numbers, the company row, and the
+-- parameters and message texts (he_parameter, he_message) that ParameterWebService reads for he_login,
+-- MasterAdminToolWebService and MailWebService.
 -- Comments never hold a semicolon.
 --
 -- Mandator belvovex: customer OUs live under OU=belvovex,DC=hosting,DC=example (OU=<Kunde>,<LDAP_PFAD>),
@@ -23,6 +24,24 @@ VALUES ('belvovex', 'BEL1000', 'Belvovex Betrieb', '1000', 0, 1, NULL,
 -- MAT needs Role > init and equal to superUser for every right, he_logon needs the customer row.
 INSERT INTO he_user (Mandant, Kunde, Name, Password, Nachname, Vorname, MobilePhone, EMail, Role, HasLoggedIn, FailedLogins)
 VALUES ('belvovex', 'BEL1000', 'admin', 'admin', 'Administrator', 'Belvovex', '', 'admin@hosting.example', 3, 0, 0);
+
+-- Contract manager login manager / manager (ClientManagerWebService.Authenticate): Role 4 = (int)Common.UserRoles.Manager,
+-- which ClientManager checks as Role >= Manager and as a bit mask. The contracts it makes get ContractOwner = its name
+-- from the front end, and find lists only those.
+INSERT INTO he_user (Mandant, Kunde, Name, Password, Nachname, Vorname, MobilePhone, EMail, Role, HasLoggedIn, FailedLogins)
+VALUES ('belvovex', 'BEL1000', 'manager', 'manager', 'Vertrieb', 'Belvovex', '', 'vertrieb@hosting.example', 4, 0, 0);
+
+-- The pool of Unified Messaging numbers that contracts reserve from (he_um, Company NULL = free).
+INSERT INTO he_um (Number, Company, Mailbox) VALUES ('4930555010', NULL, NULL);
+INSERT INTO he_um (Number, Company, Mailbox) VALUES ('4930555011', NULL, NULL);
+INSERT INTO he_um (Number, Company, Mailbox) VALUES ('4930555012', NULL, NULL);
+INSERT INTO he_um (Number, Company, Mailbox) VALUES ('4930555013', NULL, NULL);
+INSERT INTO he_um (Number, Company, Mailbox) VALUES ('4930555014', NULL, NULL);
+INSERT INTO he_um (Number, Company, Mailbox) VALUES ('4930555015', NULL, NULL);
+INSERT INTO he_um (Number, Company, Mailbox) VALUES ('4930555016', NULL, NULL);
+INSERT INTO he_um (Number, Company, Mailbox) VALUES ('4930555017', NULL, NULL);
+INSERT INTO he_um (Number, Company, Mailbox) VALUES ('4930555018', NULL, NULL);
+INSERT INTO he_um (Number, Company, Mailbox) VALUES ('4930555019', NULL, NULL);
 
 -- company_id for tasks queued by he_contact and he_DistributionList (companyname = Mandant).
 INSERT INTO company (company_id, companyname) VALUES (1, 'belvovex');

@@ -1,6 +1,6 @@
 -- Tables and the view that the SQL in src/WebServices names (T-SQL for SQL Server).
 -- Plain statements, one per semicolon, no GO. Comments never hold a semicolon.
--- Not here (they come with the classes that use them): UM numbers (he_um), countries.
+-- Not here (they come with the classes that use them): countries.
 --
 -- he_mandant: one row per mandator (read by he_login, MAT, ClientManager, never written).
 -- LDAP_PREFIX is read with (string)ExecuteScalar (he_login.asmx.cs:624).
@@ -273,6 +273,17 @@ SELECT
 FROM he_customer c
 LEFT OUTER JOIN he_user u ON u.Mandant = c.Mandant AND u.Kunde = c.Kunde
 LEFT OUTER JOIN he_customeraddress a ON a.Mandant = c.Mandant AND a.Kunde = c.Kunde;
+
+-- he_um: the pool of Unified Messaging numbers (WebServices.UnifiedMessaging, ClientManager). Company is the
+-- customer (Kunde) that the number is reserved for, NULL while it is in the pool (ClientManager deleteContractDB
+-- sets it back to NULL). Mailbox is the mailbox that the provisioning back end gave the number to, NULL while
+-- the reserved number is still free.
+CREATE TABLE he_um (
+    Number nvarchar(50) NOT NULL,
+    Company nvarchar(50) NULL,
+    Mailbox nvarchar(255) NULL,
+    PRIMARY KEY (Number)
+);
 
 -- he_task: the task queue. Common.Task.insert() writes one row per job, Data holds the XML of the
 -- command (convertToXML). The provisioning back end (not part of this project) works off the rows

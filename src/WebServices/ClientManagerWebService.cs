@@ -231,7 +231,7 @@ namespace WebServices
 				}
 				catch(Exception ex)
 				{
-					tx.Rollback();
+					if (tx.Connection != null) tx.Rollback();
 					throw ex;
 				}
 				result = login.he_logon(customerContractData.he_User[0].Mandant, customerContractData.he_User[0].Name, customerContractData.he_User[0].Password);
