@@ -23,8 +23,7 @@ public class MailBoxTests
         Soap.Exec($"INSERT INTO he_contract_boxes (Mandant, Kunde, Mailbox_Type, Max_Number) VALUES ('belvovex', '{kunde}', 'Basic', 1), ('belvovex', '{kunde}', 'Premium', 2)");
         Soap.Ldap("ldapadd", $"dn: OU={kunde},{Mandator}\nobjectClass: organizationalUnit\nou: {kunde}\n\n" + string.Concat(mailboxes.Select(m =>
             $"dn: CN={m.cn},OU={kunde},{Mandator}\nobjectClass: user\ncn: {m.cn}\nhomeMDB: {Store}\n{m.ldif}\n\n")));
-        return Soap.Call("he_login.asmx", "he_logon", ("s_Mandant", "belvovex"), ("s_Name", kunde), ("s_Password", "secret"))
-            .Element(Soap.Ns + "he_logonResult").Nodes().ToArray();
+        return Soap.Auth(kunde);
     }
 
     static string Dn(string cn, string kunde) => $"CN={cn},OU={kunde},{Mandator}";
