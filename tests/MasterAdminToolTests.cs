@@ -5,6 +5,7 @@ using System.Text;
 using System.Xml.Linq;
 using Xunit;
 
+[Collection("he_settings_control")]
 public class MasterAdminToolTests
 {
     const string Asmx = "MasterAdminToolWebService.asmx";
@@ -202,5 +203,28 @@ public class MasterAdminToolTests
         Assert.Contains(states, r => Value(r, "ExtOU") == "OU=" + orphan && Value(r, "ExtFound") == "false");
         var state = Soap.Rows(Call("GetCustomerState", ("fullLdap", $"OU={kunde},{Mandator}")), "he_customer").Single();
         Assert.Equal("true,1", Value(state, "ExtFound") + "," + Value(state, "ExtCurrentMailbox"));
+    }
+
+    [Fact]
+    public void CreateCustomerMakesTheCustomerWithItsAdmin()
+    {
+        var name = NewName("adm");
+        var customer = Soap.DataSet(Soap.Logon(), ("he_customer", new (string, object)[] { ("Mandant", "belvovex"), ("Kunde", ""),
+            ("Beschreibung", "Neukunde"), ("Fremdkundennummer", "78"), ("MAX_SHAREPOINT", 1), ("MAX_USER_MAILBOXES", 10), ("MAX_RESOURCE_MAILBOXES", 2),
+            ("MAX_DISTRIBUTION_LISTS", 3), ("MAX_CONTACTS", 4), ("MAX_DOMAINS_NEW", 1), ("MAX_DOMAINS_ADOPT", 1), ("MAX_SHAREPOINT_USER", 5) }));
+        var result = Soap.Call(Asmx, "CreateCustomer", ("mads", Ads()), ("customerData", customer), ("auds", AdminUser(name, "Neu")))
+            .Element(Soap.Ns + "CreateCustomerResult");
+        var kunde = Value(Soap.Rows(result, "he_customer").Single(), "Kunde");
+        Assert.Matches("^BEL[0-9]+$", kunde);
+        Assert.Equal(name, Value(Soap.Rows(result, "he_User").Single(), "Name"));
+        Assert.Equal("Neukunde", Soap.Sql($"SELECT Beschreibung FROM he_customer WHERE Kunde = '{kunde}'"));
+    }
+
+    [Fact]
+    public void ClearAllDeletesEveryUiText()
+    {
+        Soap.Exec("INSERT INTO he_settings_control (Sprache, Page, Control, Property, Inhalt, Mandant) VALUES ('de', 'x.aspx', 'c', 'Text', 'x', '*')");
+        Assert.Equal("true", Call("ClearAll").Value);
+        Assert.Equal("0", Soap.Sql("SELECT COUNT(*) FROM he_settings_control"));
     }
 }

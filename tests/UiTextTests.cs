@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using Xunit;
 
 /// he_control (UI texts) and he_util (links and menu items of a page)
+[Collection("he_settings_control")]
 public class UiTextTests
 {
     static XElement Get() => Soap.Call("he_control.asmx", "Get").Element(Soap.Ns + "GetResult");
