@@ -15,8 +15,8 @@ public class MailWebServiceTests
         return name;
     }
 
-    static string SendPwd(string name) =>
-        Soap.Result(Asmx, "sendPWD", ("strMandant", "belvovex"), ("strUser", name), ("iReason", 1), ("strLanguage", "*"));
+    static string SendPwd(string name, int reason = 1) =>
+        Soap.Result(Asmx, "sendPWD", ("strMandant", "belvovex"), ("strUser", name), ("iReason", reason), ("strLanguage", "*"));
 
     [Fact]
     public void SendPwdMailsThePasswordToTheUsersAddress()
@@ -26,6 +26,14 @@ public class MailWebServiceTests
         // SMS_Preferred is false: the mail address wins over the mobile number
         var mail = Soap.WaitForText("To: " + name + "@kunde.example", "pw" + name);
         Assert.Contains("From: admin@hosting.example", mail);
+    }
+
+    [Fact]
+    public void SendPwdMailsTheAccessDataOfReason2()
+    {
+        var name = NewUser(null, true);
+        Assert.Equal("true", SendPwd(name, 2));
+        Assert.NotNull(Soap.WaitForText("To: " + name + "@kunde.example", "lautet: pw" + name));
     }
 
     [Fact]

@@ -100,8 +100,9 @@ Your customer service');
 -- 1 forgotten password, 2 access data of a new contract (ClientManager), 3 password changed by the
 -- operator (Master Admin Tool), 4 test mail (ClientManager). The SMS body gets {0} password, {1} user id.
 -- The mail body gets only {0} from the four-argument sendPWD (MAT and SOAP), but {0} and {1} from the
--- ClientManager overload (LETTER passes two arguments, EMAIL three): so bodies 1 and 3 use {0} only,
--- 2 and 4 use {0} and {1}. No MES_PWD_MAIL_ATT<n> rows: without one the mail goes out without attachment.
+-- ClientManager overload (LETTER passes two arguments, EMAIL three), which reads the mandator's own row first:
+-- so the '*' mail bodies use {0} only, and the mandator belvovex has bodies 2 and 4 with {0} and {1}.
+-- No MES_PWD_MAIL_ATT<n> rows: without one the mail goes out without attachment.
 INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_SMS_SUBJECT1', 'Ihr Passwort');
 INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_SMS_BODY1', 'Ihr Passwort für Hosted Exchange (Benutzer {1}) lautet: {0}');
 INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_SMS_SUBJECT2', 'Ihre Zugangsdaten');
@@ -120,10 +121,7 @@ Ihr Kundenservice');
 INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_MAIL_SUBJECT2', 'Ihre Zugangsdaten für Hosted Exchange');
 INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_MAIL_BODY2', 'Guten Tag,
 
-herzlich willkommen bei Hosted Exchange. Mit diesen Daten melden Sie sich an der Verwaltung an:
-
-Benutzer: {1}
-Passwort: {0}
+herzlich willkommen bei Hosted Exchange. Ihr Passwort für die Verwaltung lautet: {0}
 
 Bitte ändern Sie das Passwort nach der ersten Anmeldung.
 
@@ -138,6 +136,20 @@ Mit freundlichen Grüßen
 Ihr Kundenservice');
 INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_MAIL_SUBJECT4', 'Test: Zugangsdaten für Hosted Exchange');
 INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('*', '*', 'MES_PWD_MAIL_BODY4', 'Dies ist eine Testnachricht.
+
+Passwort: {0}');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('belvovex', '*', 'MES_PWD_MAIL_BODY2', 'Guten Tag,
+
+herzlich willkommen bei Hosted Exchange. Mit diesen Daten melden Sie sich an der Verwaltung an:
+
+Benutzer: {1}
+Passwort: {0}
+
+Bitte ändern Sie das Passwort nach der ersten Anmeldung.
+
+Mit freundlichen Grüßen
+Ihr Kundenservice');
+INSERT INTO he_message (Mandant, Sprache, MessageID, Text) VALUES ('belvovex', '*', 'MES_PWD_MAIL_BODY4', 'Dies ist eine Testnachricht.
 
 Benutzer: {1}
 Passwort: {0}');
