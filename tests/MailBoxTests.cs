@@ -178,6 +178,15 @@ public class MailBoxTests
     }
 
     [Fact]
+    public void UserMailboxLimitAndFindLeaveOutResourceMailboxes()
+    {
+        var kunde = NewKunde();
+        var auth = NewCustomer(kunde, 4, ("u1", "sn: Eins"), ("u2", "sn: Zwei"), ("u3", "sn: Drei"), ("raum1", "extensionAttribute10: 7;Besprechungsraum"));
+        Assert.Equal("false", Result("IsUserMailboxLimitReached", ("auth", auth)));
+        Assert.Equal(new[] { "u1", "u2", "u3" }, Soap.Rows(Call("find", auth, ("pattern", "*")), "User").Select(r => Value(r, "UserId")).OrderBy(u => u));
+    }
+
+    [Fact]
     public void ResourceChangesAreQueuedForTheResourceStore()
     {
         var kunde = NewKunde();

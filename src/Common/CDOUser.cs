@@ -19,12 +19,15 @@ namespace Common
 		/// <summary>Filter für Postfach-Benutzer</summary>
 		private const string MAILBOX_FILTER = "(&(objectClass=user)(homeMDB=*))";
 
+		/// <summary>Filter für Benutzer-Postfächer: Postfächer ohne Ressourcentyp</summary>
+		private const string USER_MAILBOX_FILTER = "(&" + MAILBOX_FILTER + "(!(" + RESOURCE_TYPE_ATTRIBUTE + "=*)))";
+
 		/// <summary>
-		/// Anzahl der Postfächer unterhalb der OU (mit Unter-OUs); 0, wenn es die OU nicht gibt
+		/// Anzahl der Benutzer-Postfächer (ohne Ressourcen) unterhalb der OU (mit Unter-OUs); 0, wenn es die OU nicht gibt
 		/// </summary>
 		public static long getCurrentMailboxCount(string ouDn)
 		{
-			ArrayList results = LdapDirectory.Search(ouDn, MAILBOX_FILTER, SearchScope.Subtree, "cn");
+			ArrayList results = LdapDirectory.Search(ouDn, USER_MAILBOX_FILTER, SearchScope.Subtree, "cn");
 			return results == null ? 0 : results.Count;
 		}
 
@@ -47,7 +50,7 @@ namespace Common
 		}
 
 		/// <summary>
-		/// Sucht die Postfächer eines Kunden, bei denen eines der Attribute zum Muster passt
+		/// Sucht die Benutzer-Postfächer (ohne Ressourcen) eines Kunden, bei denen eines der Attribute zum Muster passt
 		/// (* ist Platzhalter; ein leeres Muster oder "*" findet alle).
 		/// ldapPath ist die OU des Kunden ("OU=&lt;Kunde&gt;, &lt;LDAP-Pfad&gt;") oder der LDAP-Pfad des Mandanten,
 		/// unter den dann die OU des Kunden gehängt wird.
@@ -55,7 +58,7 @@ namespace Common
 		/// </summary>
 		public static IList findUserByPattern(string pattern, IList attributeNames, string ldapPath, string customer)
 		{
-			string filter = "(&" + MAILBOX_FILTER + PatternCondition(pattern, attributeNames) + ")";
+			string filter = "(&" + USER_MAILBOX_FILTER + PatternCondition(pattern, attributeNames) + ")";
 			return FindUsers(CustomerBase(ldapPath, customer), filter);
 		}
 
