@@ -63,13 +63,13 @@ public class DistributionListTests
         var kunde = Soap.NewCustomerWithLimits();
         AddToDirectory(kunde, $"GRP_{kunde}_ADRESSBUCH");
         AddToDirectory(kunde, $"GRP_{kunde}_ALL");
-        AddToDirectory(kunde, "Team", "Max Muster", "Erika Beispiel");
+        AddToDirectory(kunde, "Team", "Max Muster", "Erika Beispiel", "Eck\\, Emma");
         var found = Find("*", kunde);
         Assert.Equal(new[] { $"GRP_{kunde}_ALL,true", "Team,false" },
             Soap.Rows(found, "he_DL_List").Select(r => string.Join(",", r.Elements().Select(e => e.Value))).OrderBy(r => r));
         var list = Soap.Call(Asmx, "findById", ("s_displayname", "Team"), ("ds_user", Soap.Auth(kunde))).Element(Soap.Ns + "findByIdResult");
         Assert.Equal(new[] { "Liste Team" }, Soap.Values(list, "he_DistributionList", "Description"));
-        Assert.Equal(new[] { "Erika Beispiel", "Max Muster" }, Soap.Values(list, "User", "displayName").OrderBy(n => n));
+        Assert.Equal(new[] { "Eck, Emma", "Erika Beispiel", "Max Muster" }, Soap.Values(list, "User", "displayName").OrderBy(n => n));
         Assert.Equal(new[] { "SMTP:Team@hosting.example" }, Soap.Values(list, "eMails", "eMail"));
     }
 

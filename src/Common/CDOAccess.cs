@@ -79,7 +79,7 @@ namespace Common
 				return delegates;
 			foreach (object dn in values)
 			{
-				Match match = FIRST_RDN_VALUE.Match(dn.ToString());
+				Match match = FIRST_RDN_VALUE.Match(LdapDirectory.ToAdForm(dn.ToString()));
 				if (match.Success)
 					delegates.Add(Regex.Replace(match.Groups[1].Value, @"\\(.)", "$1"));
 			}

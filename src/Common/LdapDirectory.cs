@@ -133,11 +133,13 @@ namespace Common
 		}
 
 		/// <summary>
-		/// Schreibt die Attributtypen eines DN gross, wie das Active Directory sie liefert ("cn=x,ou=y" wird "CN=x,OU=y");
-		/// OpenLDAP gibt DN-Werte (z.B. member) mit den klein geschriebenen Namen seines Schemas zurück
+		/// Schreibt die Attributtypen eines DN gross und ein Komma in einem Wert als "\,", wie das Active Directory sie liefert
+		/// ("cn=Muster\2C Max,ou=y" wird "CN=Muster\, Max,OU=y"); OpenLDAP gibt DN-Werte (z.B. member) mit den klein
+		/// geschriebenen Namen seines Schemas und "\2C" zurück
 		/// </summary>
 		internal static string ToAdForm(string dn)
 		{
+			dn = Regex.Replace(dn, @"\\2[Cc]", @"\,");
 			return Regex.Replace(dn, @"(^|(?<!\\),)\s*(\w+)=", m => m.Groups[1].Value + m.Groups[2].Value.ToUpperInvariant() + "=");
 		}
 
