@@ -221,7 +221,10 @@ namespace WebServices
 				DS_User ds_new = he_logon(row.Mandant, row.Name, row.Password);
 				if(ds_new.he_customer[0].MAX_USER_MAILBOXES != ds_check.he_customer[0].MAX_USER_MAILBOXES 
 					|| ds_new.he_mandant[0].LDAP_PFAD != ds_check.he_mandant[0].LDAP_PFAD
-					|| ds_new.he_User[0].Kunde != ds_check.he_User[0].Kunde)
+					|| ds_new.he_User[0].Kunde != ds_check.he_User[0].Kunde
+					|| ds_new.he_customer[0].Kunde != ds_check.he_customer[0].Kunde
+					|| ds_new.he_customer[0].Mandant != ds_check.he_customer[0].Mandant
+					|| ds_new.he_mandant[0].MANDANT != ds_check.he_mandant[0].MANDANT)
 				{
 					throw new ApplicationException ("Usercontext fehlerhaft: check_logon");
 				}
