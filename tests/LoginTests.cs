@@ -39,6 +39,11 @@ public class LoginTests
         Assert.Equal("true", Soap.Result(Asmx, "addAdminUser", ("adminUser", AdminUser(name)), ("auth", Soap.Auth())));
         Soap.Result("WebService1.asmx", "InsertStu", ("sql", "UPDATE he_user SET FailedLogins = 5 WHERE Name = '" + name + "'"), ("type", "Text"));
         Assert.Null(Soap.Logon(name, "secret"));
+        // five wrong passwords lock the user out as well
+        var (_, kunde) = Soap.NewCustomer();
+        for (var i = 0; i < 5; i++)
+            Assert.Null(Soap.Logon(kunde.ToLower(), "wrong"));
+        Assert.Null(Soap.Logon(kunde.ToLower(), "secret"));
     }
 
     [Fact]
@@ -48,6 +53,28 @@ public class LoginTests
         Soap.Rows(logon, "he_customer").First().Elements().First(e => e.Name.LocalName == "MAX_USER_MAILBOXES").Value = "99999";
         var fault = Assert.Throws<SoapFault>(() => Soap.Call(Asmx, "findAll", ("auth", Soap.Auth(logon))));
         Assert.Contains("Usercontext fehlerhaft", fault.Message);
+        // another customer's number in the context, for he_login and for the other services
+        var (other, kunde) = Soap.NewCustomer();
+        Soap.Set(other, "he_customer", "Kunde", "BEL1000");
+        Assert.Contains("Usercontext fehlerhaft", Assert.Throws<SoapFault>(() => Soap.Call(Asmx, "findAll", ("auth", Soap.Auth(other)))).Message);
+        Assert.Equal("false", Soap.Result("MailWebService.asmx", "sendSMS", ("betreff", "x"), ("Message", "x"), ("number", "0170"), ("strLanguage", "de"), ("auth", Soap.Auth(other))));
+    }
+
+    [Fact]
+    public void AdminUsersOfAnotherCustomerAreOutOfReach()
+    {
+        var name = Soap.NewName("u");
+        Soap.Result(Asmx, "addAdminUser", ("adminUser", AdminUser(name)), ("auth", Soap.Auth()));
+        var (logon, kunde) = Soap.NewCustomer();
+        var auth = Soap.Auth(logon);
+        Soap.Result(Asmx, "changePassword", ("strName", name), ("strPWD", "changed"), ("auth", auth));
+        Soap.Result(Asmx, "updAdminUser", ("name", name), ("adminUserNew", AdminUser(name, "Neumann")), ("auth", auth));
+        Soap.Result(Asmx, "delAdminUser", ("adminUser", AdminUser(name)), ("auth", auth));
+        Assert.Equal("BEL1000,secret,Muster", Soap.Sql("SELECT Kunde, Password, Nachname FROM he_user WHERE Name = '" + name + "'"));
+        // a user that it adds is its own, whatever customer the row names
+        var added = Soap.NewName("u");
+        Assert.Equal("true", Soap.Result(Asmx, "addAdminUser", ("adminUser", AdminUser(added)), ("auth", auth)));
+        Assert.Equal(kunde, Soap.Sql("SELECT Kunde FROM he_user WHERE Name = '" + added + "'"));
     }
 
     [Fact]

@@ -172,8 +172,9 @@ namespace WebServices
 				}
 				else //user/password-Kombination wurden nicht identifiziert
 				{
-					if (ds_User.he_customer.Rows.Count == 0 && ds_User.he_User.Rows.Count == 0) //User war nicht vorhanden
+					if (ds_User.he_customer.Rows.Count == 0 && ds_User.he_User.Rows.Count == 0) //User unbekannt oder Passwort falsch: Fehlversuch eines vorhandenen Users zählen
 					{
+						MasterAdminToolWebService.IncreaseFailedLoginCount (s_Mandant, s_Name);
 						return null;
 					}
 					
@@ -289,6 +290,8 @@ namespace WebServices
 
 			try
 			{
+				adminUser.AdminUserTable[0].Mandant = auth.he_mandant[0].MANDANT;
+				adminUser.AdminUserTable[0].Kunde = auth.he_customer[0].Kunde;
 				c = Persistence.getConnection();
 				t = c.BeginTransaction();
 
@@ -347,6 +350,8 @@ namespace WebServices
 
 			try
 			{
+				adminUser.AdminUserTable[0].Mandant = auth.he_mandant[0].MANDANT;
+				adminUser.AdminUserTable[0].Kunde = auth.he_customer[0].Kunde;
 				c = Persistence.getConnection();
 				t = c.BeginTransaction();
 				r = AuthorizedAddAdminUser(adminUser, c, t);
@@ -373,9 +378,13 @@ namespace WebServices
 		public bool AuthorizedDeleteAdminUser(AdminUserDataSet ads, SqlConnection c, SqlTransaction t)			
 		{
 			string sql = "DELETE from he_User WHERE MANDANT=@Mandant AND NAME=@Name";
+			if (!ads.AdminUserTable[0].IsKundeNull())
+				sql += " AND KUNDE=@Kunde";
 			SqlCommand cmd = new SqlCommand(sql, c, t); 
 			cmd.Parameters.Add("@Mandant", ads.AdminUserTable[0].Mandant);
 			cmd.Parameters.Add("@Name", ads.AdminUserTable[0].Name);
+			if (!ads.AdminUserTable[0].IsKundeNull())
+				cmd.Parameters.Add("@Kunde", ads.AdminUserTable[0].Kunde);
 			cmd.ExecuteNonQuery();
 
 			return true;
@@ -397,6 +406,7 @@ namespace WebServices
 				}
 
 				adminUser.AdminUserTable[0].Mandant = auth.he_mandant[0].MANDANT;
+				adminUser.AdminUserTable[0].Kunde = auth.he_customer[0].Kunde;
 
 				c = Persistence.getConnection();
 				t = c.BeginTransaction();
@@ -422,9 +432,13 @@ namespace WebServices
 		public bool AuthorizedUpdateAdminUser(string uid, string mandator, AdminUserDataSet ads, SqlConnection c, SqlTransaction t)			
 		{
 			string sql = "Update he_User SET PASSWORD=@PWD, NACHNAME=@Nachname, VORNAME=@Vorname, MobilePhone=@MobilePhone, EMail=@EMail, Role=@Role WHERE MANDANT=@Mandator AND NAME=@Name";
+			if (!ads.AdminUserTable[0].IsKundeNull())
+				sql += " AND KUNDE=@Kunde";
 			SqlCommand cmd = new SqlCommand(sql, c, t);
 			cmd.Parameters.Add("@Mandator", mandator);
 			cmd.Parameters.Add("@Name", uid);
+			if (!ads.AdminUserTable[0].IsKundeNull())
+				cmd.Parameters.Add("@Kunde", ads.AdminUserTable[0].Kunde);
 			cmd.Parameters.Add("@Nachname", ads.AdminUserTable[0].Nachname);
 			cmd.Parameters.Add("@Vorname", ads.AdminUserTable[0].Vorname);
 			cmd.Parameters.Add("@PWD", ads.AdminUserTable[0].Password);
@@ -445,6 +459,7 @@ namespace WebServices
 			SqlTransaction t = null;
 			try
 			{
+				adminUserNew.AdminUserTable[0].Kunde = auth.he_customer[0].Kunde;
 				c = Persistence.getConnection();
 				t = c.BeginTransaction();
 				bool r = AuthorizedUpdateAdminUser(name, auth.he_mandant[0].MANDANT, adminUserNew, c, t);
@@ -474,9 +489,10 @@ namespace WebServices
 			try
 			{
 				SqlConnection c = Persistence.getConnection();
-				string sql = "Update he_User SET PASSWORD=@PWD WHERE MANDANT=@Mandator AND NAME=@Name";
+				string sql = "Update he_User SET PASSWORD=@PWD WHERE MANDANT=@Mandator AND KUNDE=@Kunde AND NAME=@Name";
 				SqlCommand cmd = new SqlCommand(sql, c);
 				cmd.Parameters.Add("@Mandator", auth.he_customer[0].Mandant);
+				cmd.Parameters.Add("@Kunde", auth.he_customer[0].Kunde);
 				cmd.Parameters.Add("@Name", strName);
 				cmd.Parameters.Add("@PWD", strPWD);
 				cmd.ExecuteNonQuery();
