@@ -74,6 +74,17 @@ public class MasterAdminToolTests
     }
 
     [Fact]
+    public void AnotherMandatorIsOutOfReach()
+    {
+        var ads = Authenticate();
+        Soap.Set(ads, "he_mandant", "MANDANT", "other");
+        Assert.Null(Soap.Call(Asmx, "GetAllAdministrativeUsers", ("ads", ads.Nodes().ToArray())).Element(Soap.Ns + "GetAllAdministrativeUsersResult"));
+        var kunde = NewName("MT");
+        Assert.Equal("false", Call("SetLockLevelForCustomer", ("mandator", "other"), ("customer", kunde), ("lockLevel", 10000), ("calledByBatch", false)).Value);
+        Assert.Equal("", TaskData(kunde));
+    }
+
+    [Fact]
     public void OperatorsCreateFindUpdateAndDeleteUsers()
     {
         var name = NewName("u");

@@ -49,10 +49,11 @@ namespace WebServices
 		[WebMethod]
 		public MATAuthenticationDataset Authenticate(String mandator, String userid, String password, String language)
 		{													
+			SqlConnection connection = null;
 			try
 			{				
 				MATAuthenticationDataset mds = new MATAuthenticationDataset();
-				SqlConnection connection = Persistence.getConnection();
+				connection = Persistence.getConnection();
 				String sql = "select * from he_User where Mandant=@Mandator and Name=@UserId and Password=@Password and Role>@Role";				
 				SqlCommand cmd = new SqlCommand(sql, connection);
 				cmd.Parameters.Add("@Mandator", mandator);
@@ -84,8 +85,6 @@ namespace WebServices
 				SqlDataAdapter adMandator = new SqlDataAdapter(cmdMandator);
 				adMandator.Fill(mds.he_mandant);
 
-				Persistence.returnConnection(connection);
-
 				// Set the language chosen by the user
 				if(mds.Language.Rows.Count == 0)
 					mds.Language.AddLanguageRow(language);
@@ -98,6 +97,10 @@ namespace WebServices
 			{
 				SendErrorMail(this, e);
 				throw e;
+			}
+			finally
+			{
+				Persistence.returnConnection(connection);
 			}
 		}
 
@@ -145,6 +148,7 @@ namespace WebServices
 					!this.HasSuperUserRights(ads))
 					return false;
 
+				user.AdminUserTable[0].Mandant = ads.he_mandant[0].MANDANT;
 				cn= Persistence.getConnection();
 				tn= cn.BeginTransaction();
 				he_login login = new he_login();
@@ -182,6 +186,7 @@ namespace WebServices
 				if (user.AdminUserTable[0].IsKundeNull())
 					user.AdminUserTable[0].Kunde= System.Configuration.ConfigurationSettings.AppSettings.Get("MATUserCompany");
 
+				user.AdminUserTable[0].Mandant = ads.he_mandant[0].MANDANT;
 				cn= Persistence.getConnection();
 				tn= cn.BeginTransaction();
 				he_login login = new he_login();
@@ -401,8 +406,7 @@ namespace WebServices
 				{
 					mds.Statistics.AddStatisticsRow(read.GetInt32(2), -1, read.GetString(0), read.GetString(1), read.GetString(3), read.GetString(4));					
 				}
-
-				Persistence.returnConnection(conn);
+				read.Close();
 
 				foreach (MATStatisticsDataset.StatisticsRow row in mds.Statistics)
 				{
@@ -414,6 +418,7 @@ namespace WebServices
 					SqlDataAdapter adapter = new SqlDataAdapter(cmd);
 					adapter.Fill(mds.CustomerHistory);
 				}
+				Persistence.returnConnection(conn);
 
 				return mds;
 			}
@@ -532,7 +537,10 @@ namespace WebServices
 			MATAuthenticationDataset stored = Authenticate(ds.he_User[0].Mandant, ds.he_User[0].Name, ds.he_User[0].Password, this.GetLanguage(ds));
 			return stored != null &&
 				stored.he_User.Rows.Count == 1 &&
-				stored.he_User[0].Role == ds.he_User[0].Role;
+				stored.he_User[0].Role == ds.he_User[0].Role &&
+				ds.he_mandant.Rows.Count == 1 &&
+				stored.he_mandant[0].MANDANT == ds.he_mandant[0].MANDANT &&
+				stored.he_mandant[0].LDAP_PFAD == ds.he_mandant[0].LDAP_PFAD;
 		}
 
 		[WebMethod]
@@ -564,7 +572,8 @@ namespace WebServices
 			try
 			{
 				if(!IsAuthenticated(ads)
-					|| !this.HasFullAccessRights(ads))
+					|| !this.HasFullAccessRights(ads)
+					|| mandator != ads.he_mandant[0].MANDANT)
 					return false;
 
 				HandleMTACommand cmd = new HandleMTACommand();
@@ -600,7 +609,8 @@ namespace WebServices
 			try
 			{
 				if(!IsAuthenticated(ads)
-					|| !this.HasFullAccessRights(ads))
+					|| !this.HasFullAccessRights(ads)
+					|| mandator != ads.he_mandant[0].MANDANT)
 					return false;
 
 				HandleMTACommand cmd = new HandleMTACommand();
@@ -1041,14 +1051,15 @@ namespace WebServices
 				SqlCommand cmd = new SqlCommand(sql, conn);
 				cmd.Parameters.Add("@Mandator", mandator);
 				cmd.Parameters.Add("@UserId", userid); 
-				SqlDataReader reader = cmd.ExecuteReader(); 
-
-				if (!reader.HasRows || !reader.Read()) 
+				using (SqlDataReader reader = cmd.ExecuteReader())
 				{
-					return -1; 
-				}
+					if (!reader.HasRows || !reader.Read()) 
+					{
+						return -1; 
+					}
 					
-				return reader.GetInt32(0);
+					return reader.GetInt32(0);
+				}
 			}
 			catch(Exception x)
 			{
@@ -1245,7 +1256,7 @@ namespace WebServices
 			}
 			catch(Exception e)
 			{
-				tn.Rollback();
+				if (tn.Connection != null) tn.Rollback();
 				SendErrorMail(this,e);
 				result = null;
 			}
