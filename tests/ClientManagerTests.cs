@@ -236,15 +236,31 @@ public class ClientManagerTests
     }
 
     [Fact]
+    public void AnotherManagersContractIsOutOfReach()
+    {
+        var manager = NewManager();
+        var other = NewManager();
+        var (kunde, admin) = Contract(manager);
+        Assert.Null(Update(manager, admin, kunde, 0, data => Soap.Set(data, "he_customer", "Mandant", "other")));
+        Assert.Equal("0", Soap.Result(Asmx, "deleteContract", ("sMandant", "belvovex"), ("sKunde", kunde), ("manager", Manager(other))));
+        Assert.Equal("", Soap.Sql($"SELECT Data FROM he_task WHERE Data LIKE '%<Customer>{kunde}</Customer>%'"));
+        Soap.Call(Asmx, "deleteContract", ("sMandant", "belvovex"), ("sKunde", kunde), ("manager", Manager(manager)));
+        Assert.Empty(Find("findDeleted", kunde, other));
+        Assert.Throws<SoapFault>(() => Soap.Call(Asmx, "deleteContractDB", ("sMandant", "belvovex"), ("sKunde", kunde), ("manager", Manager(other))));
+        Assert.Equal("1", Soap.Sql($"SELECT COUNT(*) FROM he_customer WHERE Kunde = '{kunde}'"));
+    }
+
+    [Fact]
     public void DeleteContractDbRemovesTheRowsAndReturnsTheUmNumbers()
     {
-        var (_, kunde) = Soap.NewCustomer();
+        var manager = NewManager();
+        var (_, kunde) = Soap.NewCustomer(", ContractOwner", $", '{manager}'");
         var numbers = new[] { Soap.NewName("49"), Soap.NewName("49") };
         Soap.Exec($"INSERT INTO he_customeraddress (Mandant, Kunde, Strasse) VALUES ('belvovex', '{kunde}', 'Hauptstr. 1')");
         Soap.Exec($"INSERT INTO he_contract_boxes (Mandant, Kunde, Mailbox_Type) VALUES ('belvovex', '{kunde}', 'Basic')");
         foreach (var number in numbers)
             Soap.Exec($"INSERT INTO he_um (Number, Company) VALUES ('{number}', '{kunde}')");
-        Soap.Call(Asmx, "deleteContractDB", ("sMandant", "belvovex"), ("sKunde", kunde), ("manager", Manager(NewManager())));
+        Soap.Call(Asmx, "deleteContractDB", ("sMandant", "belvovex"), ("sKunde", kunde), ("manager", Manager(manager)));
         Assert.All(new[] { "he_customer", "he_user", "he_customeraddress", "he_contract_boxes" },
             table => Assert.Equal("0", Soap.Sql($"SELECT COUNT(*) FROM {table} WHERE Kunde = '{kunde}'")));
         Assert.Equal("2", Soap.Sql($"SELECT COUNT(*) FROM he_um WHERE Company IS NULL AND Number IN ('{numbers[0]}', '{numbers[1]}')"));

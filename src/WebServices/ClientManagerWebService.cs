@@ -124,8 +124,8 @@ namespace WebServices
 			foreach(DS_User.he_contract_boxesRow cm in customerData.he_contract_boxes)
 			{
 				sqlcmd.Parameters.Clear();
-				sqlcmd.Parameters.Add("@Mandant",cm.Mandant);
-				sqlcmd.Parameters.Add("@Kunde",cm.Kunde);
+				sqlcmd.Parameters.Add("@Mandant",customerData.he_customer[0].Mandant);
+				sqlcmd.Parameters.Add("@Kunde",customerData.he_customer[0].Kunde);
 				sqlcmd.Parameters.Add("@Mailbox_Type",cm.Mailbox_Type);
 				sqlcmd.Parameters.Add("@Max_Number",cm.Max_Number);
 				sqlcmd.Parameters.Add("@Is_Archiving_Checked",cm.Is_Archiving_Checked);
@@ -173,7 +173,8 @@ namespace WebServices
 		public DS_User UpdateCustomerContract(DS_CmUser manager, DS_User customerContractData, AdminUserDataSet auds, int UmNumbersNew)
 		{
 			//authenticate Manager
-			if(Authenticate(manager.he_User[0].Mandant, manager.he_User[0].Name, manager.he_User[0].Password) == null)
+			if(Authenticate(manager.he_User[0].Mandant, manager.he_User[0].Name, manager.he_User[0].Password) == null
+				|| customerContractData.he_customer[0].Mandant != manager.he_User[0].Mandant)
 				return null;
 
 			//get login data from database and set access time
@@ -627,19 +628,23 @@ namespace WebServices
 			try
 			{
 				//authenticate Manager
-				if(Authenticate(manager.he_User[0].Mandant, manager.he_User[0].Name, manager.he_User[0].Password) == null)
+				if(Authenticate(manager.he_User[0].Mandant, manager.he_User[0].Name, manager.he_User[0].Password) == null
+					|| sMandant != manager.he_User[0].Mandant)
 					return -1;
 				SqlConnection conn = Common.Persistence.getConnection();
 				int returnVal = -1;
 				try
 				{
-					string cmd="UPDATE he_customer SET IsDeleted = @IsDeleted, DeletedAt = @DeletedAt WHERE Kunde = @Kunde AND Mandant = @Mandant";
+					string cmd="UPDATE he_customer SET IsDeleted = @IsDeleted, DeletedAt = @DeletedAt WHERE Kunde = @Kunde AND Mandant = @Mandant AND ContractOwner = @Owner";
 					SqlCommand sqlcmd=new SqlCommand(cmd,conn);
 					sqlcmd.Parameters.Add("@IsDeleted",1);
 					sqlcmd.Parameters.Add("@DeletedAt",DateTime.Now);
 					sqlcmd.Parameters.Add("@Kunde",sKunde);
 					sqlcmd.Parameters.Add("@Mandant",sMandant);
+					sqlcmd.Parameters.Add("@Owner",manager.he_User[0].Name);
 					returnVal = sqlcmd.ExecuteNonQuery();
+					if (returnVal < 1)
+						return returnVal;
 					try
 					{
 						//add command to the task-queue
@@ -692,7 +697,8 @@ namespace WebServices
 			try
 			{
 				//authenticate Manager
-				if(Authenticate(manager.he_User[0].Mandant, manager.he_User[0].Name, manager.he_User[0].Password) == null)
+				if(Authenticate(manager.he_User[0].Mandant, manager.he_User[0].Name, manager.he_User[0].Password) == null
+					|| sMandant != manager.he_User[0].Mandant)
 					return;
 				SqlConnection conn = Common.Persistence.getConnection();
 				SqlTransaction tx = conn.BeginTransaction();
@@ -700,10 +706,16 @@ namespace WebServices
 				{
 					/* Jede Tabelle wird entsprechen ihrer Constraint behandelt */
 
-					string cmd="DELETE FROM he_SharepointAlias WHERE Kunde = @Kunde AND Mandant = @Mandant";
+					string cmd="SELECT COUNT(*) FROM he_customer WHERE Kunde = @Kunde AND Mandant = @Mandant AND ContractOwner = @Owner";
 					SqlCommand sqlcmd=new SqlCommand(cmd,conn,tx);
 					sqlcmd.Parameters.Add("@Kunde",sKunde);
 					sqlcmd.Parameters.Add("@Mandant",sMandant);
+					sqlcmd.Parameters.Add("@Owner",manager.he_User[0].Name);
+					if (Convert.ToInt32(sqlcmd.ExecuteScalar()) < 1)
+						throw new Exception("No contract of the manager: " + sKunde);
+
+					cmd="DELETE FROM he_SharepointAlias WHERE Kunde = @Kunde AND Mandant = @Mandant";
+					sqlcmd.CommandText = cmd;
 					sqlcmd.ExecuteNonQuery();
 
 					cmd="DELETE FROM he_resourcetype WHERE Kunde = @Kunde AND Mandant = @Mandant";
@@ -769,12 +781,14 @@ namespace WebServices
 				{
 					DS_V_CONTRACTS result=new DS_V_CONTRACTS();;
 					SqlCommand cmd=new SqlCommand("SELECT * FROM V_CONTRACTS "+
-						" WHERE IsDeleted=1 "+
+						" WHERE Mandant=@Mandant AND ContractOwner=@Owner AND IsDeleted=1 "+
 						"AND (upper(Kunde) like @Pattern OR upper(Beschreibung) like @Pattern OR upper(Name) like @Pattern OR upper(Nachname) like @Pattern OR upper(Vorname) like @Pattern OR upper(MobilePhone) like @Pattern OR upper(Email) like @Pattern OR upper(Strasse) like @Pattern OR upper(PLZ) like @Pattern OR upper(Ort) like @Pattern OR upper(Telefon) like @Pattern OR upper(Fax) like @Pattern OR upper(Company) like @Pattern ) ",conn);
 					if ((pattern != null) && (pattern.Length > 0) && (!pattern.Trim().Equals("*")))
 						pattern = "%" + pattern.ToUpper() + "%";
 					else
 						pattern = "%";
+					cmd.Parameters.Add("@Mandant",manager.he_User[0].Mandant);
+					cmd.Parameters.Add("@Owner",manager.he_User[0].Name);
 					cmd.Parameters.Add("@Pattern",pattern);
 					SqlDataAdapter dac=new SqlDataAdapter(cmd);
 					dac.Fill(result.V_CONTRACTS);
