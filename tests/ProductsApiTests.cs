@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Text;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -51,6 +53,17 @@ public class ProductsApiTests
         string login = Unique("user") + "@example.com";
         Assert.Equal(HttpStatusCode.OK, (await Post("Subscription", login, "secret")).StatusCode);
         Assert.Equal(HttpStatusCode.OK, (await Post("Login", login, "secret")).StatusCode);
+    }
+
+    [Fact]
+    public async Task Subscription_StoresNoPlainPassword()
+    {
+        string login = Unique("user") + "@example.com", pwd = Unique("pwd");
+        Assert.Equal(HttpStatusCode.OK, (await Post("Subscription", login, pwd)).StatusCode);
+        string db = string.Concat(new[] { "", "-wal" }.Select(x => Path.Combine(Soap.Root, "run", "products.db" + x)).Where(File.Exists)
+            .Select(f => { using var s = new FileStream(f, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete); using var r = new StreamReader(s, Encoding.Latin1); return r.ReadToEnd(); }));
+        Assert.Contains(login, db);
+        Assert.DoesNotContain(pwd, db);
     }
 
     [Fact]

@@ -8,6 +8,7 @@ using System.Net;
 using System.Data.SqlClient;
 using System.Linq;
 using Microsoft.AspNetCore.Cors;
+using Microsoft.AspNetCore.Identity;
 
 namespace WebApplication.Controllers
 {
@@ -33,7 +34,7 @@ namespace WebApplication.Controllers
         [Route("Login")]
         public HttpResponseMessage Login([FromBody] UserModel model)
         {
-            PUsers user = _context.PUsers.Where(p => p.Email == model.login && p.Pwd == model.pwd).FirstOrDefault();
+            PUsers user = _context.PUsers.Where(p => p.Email == model.login).AsEnumerable().FirstOrDefault(p => new PasswordHasher<PUsers>().VerifyHashedPassword(p, p.Pwd, model.pwd) != PasswordVerificationResult.Failed);
 
             if(user != null)
             {
@@ -49,7 +50,7 @@ namespace WebApplication.Controllers
         [Route("Subscription")]
         public HttpResponseMessage Subscription([FromBody]UserModel model)
         {
-            PUsers user = new PUsers() { Email = model.login, Pwd = model.pwd };
+            PUsers user = new PUsers() { Email = model.login, Pwd = new PasswordHasher<PUsers>().HashPassword(null, model.pwd) };
             _context.PUsers.Add(user);
             _context.SaveChanges();
 
