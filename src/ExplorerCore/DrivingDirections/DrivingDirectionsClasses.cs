@@ -101,7 +101,7 @@ namespace ExplorerCore.DrivingDirections {
         
         private Point[][] ringField;
         
-        [System.Xml.Serialization.XmlArrayItemAttribute(typeof(Point), IsNullable=false)]
+        [System.Xml.Serialization.XmlArrayItemAttribute(typeof(Point), IsNullable=false, NestingLevel=1)]
         public Point[][] Ring {
             get {
                 return this.ringField;

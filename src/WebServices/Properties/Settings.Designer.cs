@@ -73,6 +73,7 @@ namespace WebServices.Properties {
             }
         }
         
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("http://www.arcwebservices.com/services/v2006/RouteFinder")]
         public string WebServices_com_arcwebservices_www_RouteFinder {
             get {
