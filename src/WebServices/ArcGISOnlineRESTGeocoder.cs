@@ -77,12 +77,12 @@ namespace WebServices
 			if (!String.IsNullOrEmpty(address.Street))
 			{
 				address.Street = address.Street.Trim();
-				// '+' is the query-string form of a space. Other fields are appended as given.
-				address_ = address.Street.Replace(' ', '+');
+				// Each field is escaped for the query string, so '&', '#' or '+' in it stay part of the value.
+				address_ = Uri.EscapeDataString(address.Street);
 			}
 			// outSR=4326 asks for results in WGS84. outFields=* returns the xmin/ymin/xmax/ymax
 			// attributes that the extent below is built from.
-			string GeocodeURL = URL + "findAddressCandidates?Street=" + address_ + "&City=" + address.City + "&State=" + address.StateProvince + "&ZIP=" + address.PostalCode + "&Zip4=" + "&Country=" + address.Country +
+			string GeocodeURL = URL + "findAddressCandidates?Street=" + address_ + "&City=" + Uri.EscapeDataString(address.City ?? "") + "&State=" + Uri.EscapeDataString(address.StateProvince ?? "") + "&ZIP=" + Uri.EscapeDataString(address.PostalCode ?? "") + "&Zip4=" + "&Country=" + Uri.EscapeDataString(address.Country ?? "") +
 				"&SingleLine=" + "&outFields=*" + "&outSR=4326" +  "&f=pjson";
 
 			// Create the web request
@@ -155,7 +155,7 @@ namespace WebServices
 			FindPlaceEventArgs args = new FindPlaceEventArgs();
 			// This overload uses the Address/Admin1/Admin2/Postal parameter names, not the
 			// Street/City/State/ZIP names used by the async overload.
-			string s = URL + "findAddressCandidates?Address=" + address.Street + "&Admin1=" +address.City + "&Admin2=" + address.StateProvince + "&Postal=" + address.PostalCode +
+			string s = URL + "findAddressCandidates?Address=" + Uri.EscapeDataString(address.Street ?? "") + "&Admin1=" +Uri.EscapeDataString(address.City ?? "") + "&Admin2=" + Uri.EscapeDataString(address.StateProvince ?? "") + "&Postal=" + Uri.EscapeDataString(address.PostalCode ?? "") +
 				  "&SingleLine=" + "&outFields=xmin,xmax,ymin,ymax" + "&outSR=" + "&searchExtent=" + "&f=json";
 
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(s);
@@ -224,7 +224,7 @@ namespace WebServices
 			string s = "";
 			if (bSingleLine)
 			{
-				s = URL + "findAddressCandidates?SingleLine=" + address +
+				s = URL + "findAddressCandidates?SingleLine=" + Uri.EscapeDataString(address ?? "") +
 					"&outFields=xmin,xmax,ymin,ymax" + "&outSR=" + "&searchExtent=" + "&f=json";
 			}
 			else
@@ -294,7 +294,7 @@ namespace WebServices
 		/// <param name="proxyArgs">Optional parameter. Internal use only.</param>
 		internal void GeocodeAddressAsync(string address, ProxyArgs proxyArgs)
 		{
-			string s = URL + "findAddressCandidates?SingleLine=" + address  +
+			string s = URL + "findAddressCandidates?SingleLine=" + Uri.EscapeDataString(address ?? "")  +
 				"&outFields=xmin,xmax,ymin,ymax" + "&outSR=" + "&searchExtent=" + "&f=json";
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(s);
 			request.Method = "GET";
@@ -312,12 +312,13 @@ namespace WebServices
 	
 		private void FinishWebRequest(IAsyncResult httpResult)
 		{
-			// The request was passed as the async state so the callback can finish it here.
-			HttpWebResponse wr = (httpResult.AsyncState as HttpWebRequest).EndGetResponse(httpResult) as HttpWebResponse;			
-			System.IO.Stream responseStream = wr.GetResponseStream();
-			FindPlaceEventArgs args = new FindPlaceEventArgs();
 			try
 			{
+				// The request was passed as the async state so the callback can finish it here. A
+				// network failure or an HTTP error status throws here and ends in the catch below.
+				HttpWebResponse wr = (httpResult.AsyncState as HttpWebRequest).EndGetResponse(httpResult) as HttpWebResponse;			
+				System.IO.Stream responseStream = wr.GetResponseStream();
+				FindPlaceEventArgs args = new FindPlaceEventArgs();
 				var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
 				string json;
 				// The whole body is read and the reader is disposed before deserializing.
@@ -452,7 +453,7 @@ namespace WebServices
 
 			// maxLocations=20 caps the number of results. Results arrive through GeocodeCompleted
 			// via FinishFindRequest.
-			string GeocodeURL = URL + "find?Text=" + text + "&outFields=*" +  "&maxLocations=20" + "&outSR=4326" + "&f=pjson";
+			string GeocodeURL = URL + "find?Text=" + Uri.EscapeDataString(text ?? "") + "&outFields=*" +  "&maxLocations=20" + "&outSR=4326" + "&f=pjson";
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(GeocodeURL);
 			request.Method = "GET";
 			try
@@ -467,12 +468,12 @@ namespace WebServices
 		}
 		private void FinishFindRequest(IAsyncResult httpResult)
 		{
-			HttpWebResponse wr = (httpResult.AsyncState as HttpWebRequest).EndGetResponse(httpResult) as HttpWebResponse;
-
-			System.IO.Stream responseStream = wr.GetResponseStream();
-			FindPlaceEventArgs args = new FindPlaceEventArgs();
 			try
 			{
+				HttpWebResponse wr = (httpResult.AsyncState as HttpWebRequest).EndGetResponse(httpResult) as HttpWebResponse;
+
+				System.IO.Stream responseStream = wr.GetResponseStream();
+				FindPlaceEventArgs args = new FindPlaceEventArgs();
 				var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
 				string json;
 				using (StreamReader sr = new StreamReader(responseStream))
