@@ -28,7 +28,7 @@ namespace WebServices
         /// other as it is.
         /// </summary>
         private static string urlAsync = "https://logistics.arcgis.com/arcgis/rest/services/World/Route/GPServer/FindRoutes/";
-        private static string urlSync = "http://route.arcgis.com/arcgis/rest/services/World/Route/NAServer/Route_World/";
+        private static string urlSync = "https://route.arcgis.com/arcgis/rest/services/World/Route/NAServer/Route_World/";
 
         /// <summary>
         /// The asynchronous callbacks fill this in stage by stage and hand it to RouteCompleted
@@ -459,15 +459,21 @@ namespace WebServices
                     szPoints += ",";
                 }
             }
+            // The solve operation has no return-to-start parameter: the first stop is given once more
+            // as the last one.
+            if (String.Equals(ReturnToStart, "true", StringComparison.OrdinalIgnoreCase) && stops.Count > 0)
+            {
+                szPoints += ",{\"attributes\":{\"Name\":\"" + addresses[0] + "\"},\"geometry\":{\"x\":" + stops[0].X.ToString(CultureInfo.CreateSpecificCulture("en-US")) + ",\"y\":" + stops[0].Y.ToString(CultureInfo.CreateSpecificCulture("en-US")) + "}}";
+            }
             szPoints += "]}";
 
             url += "&stops=" + Uri.EscapeDataString(szPoints);
             url += "&returnDirections=true";
-            url += "&directions_distance_units=" + DistanceUnit;
+            // The solve operation takes the unit as esriNAU<unit>, e.g. esriNAUMiles for Miles.
+            url += "&directionsLengthUnits=" + (String.IsNullOrEmpty(DistanceUnit) ? "" : "esriNAU" + DistanceUnit);
             url += "&directionsLanguage=" + Language;
             url += "&findBestSequence=" + OptimizeStops;
             url += "&returnStops=true";
-            url += "&return_to_start=" + ReturnToStart;
             url += "&f=json";
 
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
