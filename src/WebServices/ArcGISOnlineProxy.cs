@@ -590,16 +590,15 @@ namespace WebServices
             tokenTemp = reader.ReadToEnd();
 
             // The token goes into the query string. "…?wsdl" becomes "…?token=" followed by the
-            // token. If the URL already holds "?token=", the previous _token text is removed
-            // before the new token is appended, which relies on _token matching the token text in
-            // the URL.
+            // token. If the URL already holds "?token=", everything after it (the previous token,
+            // also one restored with the URL from saved settings) is replaced by the new token.
             if (_server.Url.Contains("?wsdl"))
                 _server.Url = _server.Url.Replace("?wsdl", "?token=") + tokenTemp;
             else
             {
                 if (_server.Url.Contains("?token="))
                 {
-                    _server.Url = _server.Url.Replace(_token, "") + tokenTemp;
+                    _server.Url = _server.Url.Substring(0, _server.Url.IndexOf("?token=") + "?token=".Length) + tokenTemp;
                 }
                 else
                 {
@@ -610,8 +609,7 @@ namespace WebServices
            // Saved fields, usernames and passwords are looked up by _server.Url, so from here on
            // those lookups use the token-bearing URL.
            WebServiceParametersHelper.UpdateUrl(_server.Url);
-            // Must equal the text now appended to the URL, because the next refresh removes it by
-            // exact match.
+            // The text now appended to the URL.
             _token = tokenTemp;
             return true;
         }
@@ -727,10 +725,14 @@ namespace WebServices
 
                 else if (response != null && response.StatusCode == (HttpStatusCode)498)
                 {
-                    if (!this.GetToken())
+                    // With the new token the fields are asked for again, as after a 499; past
+                    // attempt 3 the method returns null.
+                    if (attemptCount > 3 || !this.GetToken())
                     {
                         return null;
                     }
+                    fields = GetAddressFieldsHelper(++attemptCount);
+                    return fields;
                 }
             }
             return null;

@@ -111,12 +111,12 @@ namespace WebServices
 
                     if (attempt == 1)
                     {
-                        // With no stored login, default credentials are set but null is still
-                        // returned, so this call fails and only a later call uses them.
+                        // With no stored login, the names are asked for again with the default
+                        // credentials.
                         if (string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(password))
                         {
                             _server.Credentials = CredentialCache.DefaultCredentials;
-                            return null;
+                            return GetNALayerNames(attempt + 1);
                         }
                     }
 
@@ -318,8 +318,8 @@ namespace WebServices
                 token = sr.ReadToEnd();
 
                 // The three branches keep exactly one token query in the URL. A wsdl suffix
-                // becomes "?token=", an old token is stripped before the new one is appended, and
-                // otherwise the query is added.
+                // becomes "?token=", an old token is replaced by the new one, and otherwise the
+                // query is added.
                 if (_server.Url.Contains("?wsdl"))
                 {
                     _server.Url = _server.Url.Replace("?wsdl", "?token=") + token;
@@ -327,9 +327,9 @@ namespace WebServices
                 else if (_server.Url.Contains("?token="))
                 {
 
-                    // Removing _token relies on the previous token still being in the URL. When
-                    // _token is null, Replace throws and the token is not refreshed.
-                    _server.Url = _server.Url.Replace(_token, "") + token;
+                    // Everything after "?token=" is the previous token, also one restored with the
+                    // URL from saved settings while _token is still null.
+                    _server.Url = _server.Url.Substring(0, _server.Url.IndexOf("?token=") + "?token=".Length) + token;
                 }
                 else
                 {
@@ -351,8 +351,8 @@ namespace WebServices
 
         /// <summary>
         /// UserState carries the attempt number passed to SolveAsync. Token errors trigger a new
-        /// token and a resubmit with the attempt incremented. Any other outcome is reported once
-        /// through RouteServiceCallback.
+        /// token and a resubmit with the attempt incremented, for an invalid token up to attempt 3.
+        /// Any other outcome is reported once through RouteServiceCallback.
         /// </summary>
         void _server_SolveCompleted(object sender, ArcGISServerRedirect.SolveCompletedEventArgs e)
         {
@@ -403,7 +403,7 @@ namespace WebServices
                             return;
                         }
                     }
-                    else if (resp != null && (int)resp.StatusCode == 498)//Invalid Token
+                    else if (resp != null && (int)resp.StatusCode == 498 && (int)e.UserState <= 3)//Invalid Token, renewed up to three times
                     {
                         GetToken2();
                         _server.SolveAsync(_solverParameters, (int)e.UserState + 1);
