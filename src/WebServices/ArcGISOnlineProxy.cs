@@ -98,12 +98,11 @@ namespace WebServices
                         if (response != null && response.StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
                         {
                             ProxyArgs proxyArgs = e.UserState as ProxyArgs;
-                            if (proxyArgs != null)
+                            if (proxyArgs != null && proxyArgs.ProxyAttempts <= 2)
                             {
                                 // The first 407 only installs the system proxy when none is set.
-                                // From ProxyAttempts 2 onward the proxy is also reconfigured
-                                // through Environment.ConfigureProxy. No attempt limit applies on
-                                // this path.
+                                // At ProxyAttempts 2 the proxy is also reconfigured through
+                                // Environment.ConfigureProxy. A third 407 is reported below.
                                 if (_server.Proxy == null)
                                     _server.Proxy = ProxyHelper.InitializeWebProxy(_server.Url);
                                 if (proxyArgs.ProxyAttempts > 1)
@@ -314,11 +313,11 @@ namespace WebServices
                     if (response != null && response.StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
                     {
                         ProxyArgs proxyArgs = e.UserState as ProxyArgs;
-                        if (proxyArgs != null)
+                        if (proxyArgs != null && proxyArgs.ProxyAttempts <= 2)
                         {
-                            // The first 407 only installs the system proxy when none is set. From
-                            // ProxyAttempts 2 onward the proxy is also reconfigured through
-                            // Environment.ConfigureProxy. No attempt limit applies on this path.
+                            // The first 407 only installs the system proxy when none is set. At
+                            // ProxyAttempts 2 the proxy is also reconfigured through
+                            // Environment.ConfigureProxy. A third 407 is reported below.
                             if (_server.Proxy == null)
                                 _server.Proxy = ProxyHelper.InitializeWebProxy(_server.Url);
                             if (proxyArgs.ProxyAttempts > 1)

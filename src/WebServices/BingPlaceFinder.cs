@@ -61,14 +61,13 @@ namespace WebServices
         internal void ReverseGeocodeAsync(Point point, ProxyArgs proxyArgs)
         {
         
-            // This path tests for a null token, but a failed fetch stores "ERROR: ..." text rather
-            // than null, so such text is sent as the credential.
+            // A failed fetch stores "ERROR: ..." text rather than null, so both are tested.
             GetToken();
-            if (_bingToken ==null)
+            if (_bingToken == null || _bingToken.Contains("ERROR"))
             {
-                // Raises the event with null arguments and without a null check, so subscribers
-                // must handle null and there must be a subscriber.
-                ReverseGeoCodeCompleted(this, null);
+                // As with a failed request, subscribers, if any, get an empty result set.
+                if (ReverseGeoCodeCompleted != null)
+                    ReverseGeoCodeCompleted(this, new FindPlaceEventArgs());
                 return;
             }
             ReverseGeocodeRequest reverseGeocodeRequest = new ReverseGeocodeRequest();
@@ -110,11 +109,11 @@ namespace WebServices
         {
             GetToken();
             // A failed token fetch leaves "ERROR: ..." in the token, which is what this detects.
-            if (_bingToken.Contains("ERROR"))
+            if (_bingToken == null || _bingToken.Contains("ERROR"))
             {
-                // Subscribers receive null arguments here, not an empty result set, and the event
-                // must have a subscriber.
-                GeoCodeCompleted(this ,null);
+                // As with a failed request, subscribers, if any, get an empty result set.
+                if (GeoCodeCompleted != null)
+                    GeoCodeCompleted(this, new FindPlaceEventArgs());
                 return;
             }
             GeocodeRequest geocodeRequest = new GeocodeRequest();
@@ -165,7 +164,7 @@ namespace WebServices
         public FindPlaceEventArgs GeocodeSync(string address)
         {
             GetToken();
-            if (_bingToken.Contains("ERROR"))
+            if (_bingToken == null || _bingToken.Contains("ERROR"))
             {
 
                 return null;
@@ -226,21 +225,20 @@ namespace WebServices
                     HttpWebResponse errorResponse = exception.Response as HttpWebResponse;
                     if (errorResponse != null)
                     {
-                        // Only a 407 from the proxy is retried; every other error ends with an
-                        // empty result set.
+                        // Only a 407 from the proxy is retried, twice; every other error ends with
+                        // an empty result set.
                         if (errorResponse.StatusCode == HttpStatusCode.ProxyAuthenticationRequired )
                         {
                             ProxyArgs proxyArgs = e.UserState as ProxyArgs;
-                            if (proxyArgs != null)
+                            if (proxyArgs != null && proxyArgs.ProxyAttempts <= 2)
                             {
                                 if (_geocodeService.Proxy == null)
                                 {
                                     _geocodeService.Proxy = ProxyHelper.InitializeWebProxy(_geocodeService.Url);
                                 }
-                                // The first retry reuses the existing proxy settings; from the
-                                // second retry on, the environment reconfigures the proxy. There
-                                // is no upper limit on attempts, so retries continue as long as
-                                // the proxy keeps answering 407.
+                                // The first retry reuses the existing proxy settings; the second
+                                // retry has the environment reconfigure the proxy. A third 407
+                                // ends with an empty result set.
                                 if (proxyArgs.ProxyAttempts > 1)
                                 {
                                     ESRI.ArcGISExplorer.Internal.Environment.ConfigureProxy((WebProxy)_geocodeService.Proxy, _geocodeService.Url.ToLower().StartsWith("https"), true);
@@ -292,14 +290,14 @@ namespace WebServices
                         if (errorResponse.StatusCode == HttpStatusCode.ProxyAuthenticationRequired || errorResponse.StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
                         {
                             ProxyArgs proxyArgs = e.UserState as ProxyArgs;
-                            if (proxyArgs != null)
+                            if (proxyArgs != null && proxyArgs.ProxyAttempts <= 2)
                             {
                                 if (_geocodeService.Proxy == null)
                                 {
                                     _geocodeService.Proxy = ProxyHelper.InitializeWebProxy(_geocodeService.Url);
                                 }
-                                // Same escalation as the reverse lookup: reconfigure from the
-                                // second retry on, with no attempt cap.
+                                // Same escalation as the reverse lookup: reconfigure on the
+                                // second retry, and give up at the third 407.
                                 if (proxyArgs.ProxyAttempts > 1)
                                 {
                                     ESRI.ArcGISExplorer.Internal.Environment.ConfigureProxy((WebProxy)_geocodeService.Proxy, _geocodeService.Url.ToLower().StartsWith("https"), true);

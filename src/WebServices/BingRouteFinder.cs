@@ -142,15 +142,15 @@ namespace WebServices
                         if (errorResponse.StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
                         {
                             ProxyArgs proxyArgs = e.UserState as ProxyArgs;
-                            if (proxyArgs != null)
+                            if (proxyArgs != null && proxyArgs.ProxyAttempts <= 2)
                             {
                                 if (_routeService.Proxy == null)
                                 {
                                     _routeService.Proxy = ProxyHelper.InitializeWebProxy(_routeService.Url);
                                 }
-                                // From the second retry on, the proxy is reconfigured; the route
-                                // path uses the overload without the https flag. There is no
-                                // attempt cap.
+                                // On the second retry the proxy is reconfigured; the route path
+                                // uses the overload without the https flag. A third 407 is
+                                // reported as a failure below.
                                 if (proxyArgs.ProxyAttempts > 1)
                                 {
                                     ESRI.ArcGISExplorer.Internal.Environment.ConfigureProxy((WebProxy)_routeService.Proxy);
