@@ -87,9 +87,10 @@ namespace WebServices
         {
             Error = args.Error;
             UserState = args.UserState;
-            // Result is read even when Error is set, so handlers should check Error before
-            // trusting Names.
-            Names = args.Result;
+            // Result rethrows a stored error, so it is read only without one; with an error Names
+            // stays null and handlers find the error in Error.
+            if (args.Error == null)
+                Names = args.Result;
         }
 
         /// <summary>
