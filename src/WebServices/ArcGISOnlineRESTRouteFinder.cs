@@ -474,6 +474,7 @@ namespace WebServices
             url += "&directionsLanguage=" + Language;
             url += "&findBestSequence=" + OptimizeStops;
             url += "&returnStops=true";
+            url += "&return_to_start=" + ReturnToStart;
             url += "&f=json";
 
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
