@@ -83,5 +83,20 @@ public class CustDomainTests
         Assert.Equal("false", Soap.Result(Asmx, "addCustDomain", ("custDomain", domain), ("auth", auth)));
         Assert.Equal("", Soap.Sql($"SELECT DomainName FROM he_customerdomain WHERE DomainName = '{name}'"));
         Assert.Null(Soap.Call(Asmx, "findByID", ("custDomainID", 1), ("auth", auth)).Element(Soap.Ns + "findByIDResult"));
+        Assert.Null(Soap.Call(Asmx, "GetAllDomains", ("auth", auth)).Element(Soap.Ns + "GetAllDomainsResult"));
+        Assert.Equal("-1", Soap.Result(Asmx, "GetNew2ndLevelDomainCount", ("auth", auth)));
+    }
+
+    [Fact]
+    public void AnotherCustomersDomainIsNeitherReadNorChanged()
+    {
+        var (owner, other) = (Soap.NewCustomerWithLimits(ou: false), Soap.NewCustomerWithLimits(ou: false));
+        var name = NewName();
+        Add(owner, name, 1);
+        var id = int.Parse(Soap.Sql($"SELECT CustDomainID FROM he_customerdomain WHERE DomainName = '{name}'"));
+        Assert.Throws<SoapFault>(() => Soap.Call(Asmx, "findByID", ("custDomainID", id), ("auth", Soap.Auth(other))));
+        Soap.Call(Asmx, "updCustDomain", ("custDomain", Domain(other, NewName(), 2, id)), ("auth", Soap.Auth(other)));
+        Soap.Call(Asmx, "delCustDomain", ("custDomainID", id), ("auth", Soap.Auth(other)));
+        Assert.Equal($"{owner},{name},1", Soap.Sql($"SELECT Kunde, DomainName, DomainOrigin FROM he_customerdomain WHERE CustDomainID = {id}"));
     }
 }

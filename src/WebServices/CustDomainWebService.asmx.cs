@@ -77,9 +77,10 @@ namespace WebServices
 			{
 				return false;
 			}
+			SqlConnection conn = null;
 			try
 			{
-				SqlConnection conn = Common.Persistence.getConnection();
+				conn = Common.Persistence.getConnection();
 				String sqlCommand = "select count(*) from he_customerdomain where DomainName=@DomainName";
 				SqlCommand cmd = new SqlCommand(sqlCommand,conn);
 				cmd.Parameters.Add("@DomainName",custDomain.CustDomainTable[0].DomainName);
@@ -115,13 +116,16 @@ namespace WebServices
 				cmd2.Parameters.Add("@Status",custDomain.CustDomainTable[0].Status);
 				cmd2.Parameters.Add("@Origin",custDomain.CustDomainTable[0].DomainOrigin);
 				cmd2.ExecuteNonQuery();
-				Common.Persistence.returnConnection(conn);
 				return true;
 			}
 			catch(Exception e)
 			{
 				SendErrorMail(this,e);
 				throw e;
+			}
+			finally
+			{
+				Common.Persistence.returnConnection(conn);
 			}
 		}
 
@@ -132,10 +136,11 @@ namespace WebServices
 			{
 				return false;
 			}
+			SqlConnection conn = null;
 			try
 			{
-				SqlConnection conn = Common.Persistence.getConnection();
-				String sqlCommand = "UPDATE he_customerdomain SET DomainName=@DomainName,DomainType=@DomainType,Anrede=@Anrede,Vorname=@Vorname,Nachname=@Nachname,Strasse=@Strasse,PLZ=@PLZ,Ort=@Ort,Telefon=@Telefon,EMail=@EMail,RegistrierungsDatum=@RegistrierungsDatum,Status=@Status,DomainOrigin=@Origin where CustDomainID=@CustDomainID";
+				conn = Common.Persistence.getConnection();
+				String sqlCommand = "UPDATE he_customerdomain SET DomainName=@DomainName,DomainType=@DomainType,Anrede=@Anrede,Vorname=@Vorname,Nachname=@Nachname,Strasse=@Strasse,PLZ=@PLZ,Ort=@Ort,Telefon=@Telefon,EMail=@EMail,RegistrierungsDatum=@RegistrierungsDatum,Status=@Status,DomainOrigin=@Origin where CustDomainID=@CustDomainID and Mandant=@Mandant and Kunde=@Kunde";
 				SqlCommand cmd = new SqlCommand(sqlCommand,conn);
 				cmd.Parameters.Add("@DomainName",custDomain.CustDomainTable[0].DomainName);
 				cmd.Parameters.Add("@DomainType",custDomain.CustDomainTable[0].DomainType);
@@ -151,14 +156,19 @@ namespace WebServices
 				cmd.Parameters.Add("@Status",custDomain.CustDomainTable[0].Status);
 				cmd.Parameters.Add("@Origin",custDomain.CustDomainTable[0].DomainOrigin);
 				cmd.Parameters.Add("@CustDomainID",custDomain.CustDomainTable[0].CustDomainID);
+				cmd.Parameters.Add("@Mandant",auth.he_customer[0].Mandant);
+				cmd.Parameters.Add("@Kunde",auth.he_customer[0].Kunde);
 				cmd.ExecuteNonQuery();
-				Common.Persistence.returnConnection(conn);
 				return true;
 			}
 			catch(Exception e)
 			{
 				SendErrorMail(this,e);
 				throw e;
+			}
+			finally
+			{
+				Common.Persistence.returnConnection(conn);
 			}
 		}
 
@@ -173,9 +183,11 @@ namespace WebServices
 			{
 
 				SqlConnection conn = Common.Persistence.getConnection();
-				String sqlCommand = "DELETE from he_customerdomain WHERE CUSTDOMAINID=@CustDomainID";
+				String sqlCommand = "DELETE from he_customerdomain WHERE CUSTDOMAINID=@CustDomainID AND MANDANT=@Mandant AND KUNDE=@Kunde";
 				SqlCommand cmd = new SqlCommand(sqlCommand,conn);
 				cmd.Parameters.Add("@CustDomainID",custDomainID);
+				cmd.Parameters.Add("@Mandant",auth.he_customer[0].Mandant);
+				cmd.Parameters.Add("@Kunde",auth.he_customer[0].Kunde);
 				cmd.ExecuteNonQuery();
 				Common.Persistence.returnConnection(conn);
 				return true;
@@ -195,15 +207,18 @@ namespace WebServices
 			{
 				return null;
 			}
+			SqlConnection conn = null;
 			try
 			{
 				CustDomainDataset ds = new CustDomainDataset();
 				
-				SqlConnection conn = Common.Persistence.getConnection();
-				string selectString = "SELECT CustDomainID,Mandant,Kunde,DomainName,DomainType,Anrede,Vorname,Nachname,Strasse,PLZ,Ort,Telefon,EMail,RegistrierungsDatum,AuftragsDatum,Status,DomainOrigin from he_customerdomain WHERE CUSTDOMAINID=@CustDomainID";
+				conn = Common.Persistence.getConnection();
+				string selectString = "SELECT CustDomainID,Mandant,Kunde,DomainName,DomainType,Anrede,Vorname,Nachname,Strasse,PLZ,Ort,Telefon,EMail,RegistrierungsDatum,AuftragsDatum,Status,DomainOrigin from he_customerdomain WHERE CUSTDOMAINID=@CustDomainID AND MANDANT=@Mandant AND KUNDE=@Kunde";
 	            
 				SqlCommand selectCommand = new SqlCommand(selectString,conn);
 				selectCommand.Parameters.Add("@CustDomainID",custDomainID);
+				selectCommand.Parameters.Add("@Mandant",auth.he_customer[0].Mandant);
+				selectCommand.Parameters.Add("@Kunde",auth.he_customer[0].Kunde);
 
 				SqlDataAdapter da = new SqlDataAdapter(selectCommand);
 	            DataSet test = new DataSet();
@@ -216,7 +231,6 @@ namespace WebServices
 				}
 				ds.CustDomainTable.AddCustDomainTableRow(row);
 
-	            Common.Persistence.returnConnection(conn);
 				return ds;
 			}
 			catch(Exception e)
@@ -224,12 +238,20 @@ namespace WebServices
 				SendErrorMail(this,e);
 				throw e;
 			}
+			finally
+			{
+				Common.Persistence.returnConnection(conn);
+			}
 
 		}
 
 		[WebMethod] 
 		public int GetAdopted2ndLevelDomainCount(DS_User auth)
 		{
+			if(!IsAuthenticated(auth))
+			{
+				return -1;
+			}
 			SqlConnection conn = Common.Persistence.getConnection();
 			int adoptedCount = -1;
 			try
@@ -263,6 +285,10 @@ namespace WebServices
 		[WebMethod] 
 		public int GetNew2ndLevelDomainCount(DS_User auth)
 		{
+			if(!IsAuthenticated(auth))
+			{
+				return -1;
+			}
 			SqlConnection conn = Common.Persistence.getConnection();
 			int newCount = -1;
 			try
@@ -296,6 +322,10 @@ namespace WebServices
 		[WebMethod]
 		public CustDomainDataset GetAllDomains(DS_User auth)
 		{
+			if(!IsAuthenticated(auth))
+			{
+				return null;
+			}
 			SqlConnection conn = Common.Persistence.getConnection();
 			CustDomainDataset ds = new CustDomainDataset();
 
