@@ -132,6 +132,21 @@ public class DomainTests
     }
 
     [Fact]
+    public void AnotherCustomersDomainIsNeitherReadNorChanged()
+    {
+        var name = NewDomain();
+        var id = Add(name);
+        Switch(id, "activate_domain");
+        var other = Soap.Auth(Soap.NewCustomerWithLimits(ou: false));
+        Assert.Throws<SoapFault>(() => Call("GetDomainByID", ("auth", other), ("custDomainID", id)));
+        Assert.Throws<SoapFault>(() => Call("UpdateDomain", ("auth", other), ("custDomainID", id), ("aRecord", "192.0.2.66"), ("mxRecords", "mx.other.example")));
+        Assert.Throws<SoapFault>(() => Call("DeleteDomain", ("auth", other), ("custDomainID", id)));
+        Switch(id, "kill_domain", other);
+        Call("UpdateDomainAddress", ("auth", other), ("custDomain", Domain(name, id: id, lastName: "Neumann")));
+        Assert.Equal("active,,Musterfrau", Soap.Sql("SELECT Status, ARecord, Nachname FROM he_customerdomain WHERE CustDomainID = " + id));
+    }
+
+    [Fact]
     public void TheCountersCountSecondLevelDomainsAgainstTheLimits()
     {
         var kunde = "T" + Guid.NewGuid().ToString("N").Substring(0, 8);

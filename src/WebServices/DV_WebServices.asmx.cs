@@ -58,9 +58,10 @@ namespace WebServices
 			if (!IsAuthenticated(auth))
 				return false;
 
+			SqlConnection con = null;
 			try
 			{
-				SqlConnection con = Common.Persistence.getConnection();
+				con = Common.Persistence.getConnection();
 				string action = "";
 				// check Domain
 				string check = "select count(*) from he_customerdomain where DomainName=@DomainName";
@@ -131,7 +132,6 @@ namespace WebServices
 				insertCom.Parameters.Add("@handle3", string.Empty);
 				insertCom.Parameters.Add("@handle4", string.Empty);
 				insertCom.ExecuteNonQuery();
-				Persistence.returnConnection(con);
 
 				// this is done for the opertor task
 				if (action == "create_domain") 
@@ -209,6 +209,10 @@ namespace WebServices
 				SendErrorMail(this, e);
 				throw e;
 			}
+			finally
+			{
+				Persistence.returnConnection(con);
+			}
 
 			return true;
 		}
@@ -265,12 +269,14 @@ namespace WebServices
 
 				// update Domain
 				SqlConnection con = Common.Persistence.getConnection();
-				string update = "UPDATE he_customerdomain SET ARecord=@ARecord,MXRecords=@MXRecords,Status=@Status where CustDomainID=@CustDomainID";
+				string update = "UPDATE he_customerdomain SET ARecord=@ARecord,MXRecords=@MXRecords,Status=@Status where CustDomainID=@CustDomainID and Mandant=@Mandant and Kunde=@Kunde";
 				SqlCommand updateCom = new SqlCommand(update, con);
 				updateCom.Parameters.Add("@ARecord", aRecord);
 				updateCom.Parameters.Add("@MXRecords", mxRecords);
 				updateCom.Parameters.Add("@Status", status);
 				updateCom.Parameters.Add("@CustDomainID", custDomainID);
+				updateCom.Parameters.Add("@Mandant", auth.he_customer[0].Mandant);
+				updateCom.Parameters.Add("@Kunde", auth.he_customer[0].Kunde);
 				updateCom.ExecuteNonQuery();
 				Persistence.returnConnection(con);
 
@@ -321,6 +327,7 @@ namespace WebServices
 			if (!IsAuthenticated(auth))
 				return false;
 
+			SqlConnection con = null;
 			try
 			{
 				
@@ -330,8 +337,8 @@ namespace WebServices
 				String status = GetNewDomainStatus(custDomain.DV_CustDomainTable[0].CustDomainID, action);
 
 				// update Domain
-				SqlConnection con = Common.Persistence.getConnection();
-				string update = "UPDATE he_customerdomain SET DomainName=@DomainName,DomainType=@DomainType,Anrede=@Anrede,Vorname=@Vorname,Nachname=@Nachname,Strasse=@Strasse,PLZ=@PLZ,Ort=@Ort,Telefon=@Telefon,EMail=@EMail,RegistrierungsDatum=@RegistrierungsDatum,Status=@Status,DomainOrigin=@Origin where CustDomainID=@CustDomainID";
+				con = Common.Persistence.getConnection();
+				string update = "UPDATE he_customerdomain SET DomainName=@DomainName,DomainType=@DomainType,Anrede=@Anrede,Vorname=@Vorname,Nachname=@Nachname,Strasse=@Strasse,PLZ=@PLZ,Ort=@Ort,Telefon=@Telefon,EMail=@EMail,RegistrierungsDatum=@RegistrierungsDatum,Status=@Status,DomainOrigin=@Origin where CustDomainID=@CustDomainID and Mandant=@Mandant and Kunde=@Kunde";
 				SqlCommand updateCom = new SqlCommand(update, con);
 				updateCom.Parameters.Add("@DomainName", custDomain.DV_CustDomainTable[0].DomainName);
 				updateCom.Parameters.Add("@DomainType", custDomain.DV_CustDomainTable[0].DomainType);
@@ -347,8 +354,9 @@ namespace WebServices
 				updateCom.Parameters.Add("@Status", status);
 				updateCom.Parameters.Add("@Origin", custDomain.DV_CustDomainTable[0].DomainOrigin);
 				updateCom.Parameters.Add("@CustDomainID", custDomain.DV_CustDomainTable[0].CustDomainID);
+				updateCom.Parameters.Add("@Mandant", auth.he_customer[0].Mandant);
+				updateCom.Parameters.Add("@Kunde", auth.he_customer[0].Kunde);
 				updateCom.ExecuteNonQuery();
-				Persistence.returnConnection(con);
 
 				// insert new task for operator CREATE DOMAIN (WEBDOMAIN) domain data change
 				HandleModifyAdrDomainCommand Command = new HandleModifyAdrDomainCommand();
@@ -386,6 +394,10 @@ namespace WebServices
 				SendErrorMail(this, e);
 				throw e;
 			}
+			finally
+			{
+				Persistence.returnConnection(con);
+			}
 		}
 		[WebMethod()]
 		public bool DeleteDomain(DS_User auth, int custDomainID)
@@ -403,10 +415,12 @@ namespace WebServices
 
 				// set domainstatus to killed
 				SqlConnection con = Common.Persistence.getConnection();
-				string update = "UPDATE he_customerdomain SET Status=@Status where CustDomainID=@CustDomainID";
+				string update = "UPDATE he_customerdomain SET Status=@Status where CustDomainID=@CustDomainID and Mandant=@Mandant and Kunde=@Kunde";
 				SqlCommand updateCom = new SqlCommand(update, con);
 				updateCom.Parameters.Add("@Status", status);
 				updateCom.Parameters.Add("@CustDomainID", custDomainID);
+				updateCom.Parameters.Add("@Mandant", auth.he_customer[0].Mandant);
+				updateCom.Parameters.Add("@Kunde", auth.he_customer[0].Kunde);
 				updateCom.ExecuteNonQuery();
 				Persistence.returnConnection(con);
 
@@ -417,8 +431,10 @@ namespace WebServices
 				if (custDataSet.DV_CustDomainTable[0].Status == "mx_active")
 				{
 					con = Common.Persistence.getConnection();
-					updateCom = new SqlCommand("DELETE FROM he_customerdomain WHERE CustDomainId = @CustDomainId", con);
+					updateCom = new SqlCommand("DELETE FROM he_customerdomain WHERE CustDomainId = @CustDomainId AND Mandant = @Mandant AND Kunde = @Kunde", con);
 					updateCom.Parameters.Add("@CustDomainId", custDomainID);
+					updateCom.Parameters.Add("@Mandant", auth.he_customer[0].Mandant);
+					updateCom.Parameters.Add("@Kunde", auth.he_customer[0].Kunde);
 					updateCom.ExecuteNonQuery();
 					Persistence.returnConnection(con);
 					return true;
@@ -567,13 +583,16 @@ namespace WebServices
 			if (!IsAuthenticated(auth))
 				return null;
 
+			SqlConnection conn = null;
 			try
 			{
 				DV_CustDomainDataset custDataSet = new DV_CustDomainDataset();
-				SqlConnection conn = Persistence.getConnection();
-				string query = "SELECT CustDomainID,Mandant,Kunde,DomainName,DomainType,Anrede,Vorname,Nachname,Strasse,PLZ,Ort,Telefon,EMail,RegistrierungsDatum,AuftragsDatum,Status,DomainOrigin,ARecord,MXRecords,handle1,handle2,handle3,handle4 FROM he_customerdomain WHERE CUSTDOMAINID=@CustDomainID";
+				conn = Persistence.getConnection();
+				string query = "SELECT CustDomainID,Mandant,Kunde,DomainName,DomainType,Anrede,Vorname,Nachname,Strasse,PLZ,Ort,Telefon,EMail,RegistrierungsDatum,AuftragsDatum,Status,DomainOrigin,ARecord,MXRecords,handle1,handle2,handle3,handle4 FROM he_customerdomain WHERE CUSTDOMAINID=@CustDomainID AND MANDANT=@Mandant AND KUNDE=@Kunde";
 				SqlCommand com = new SqlCommand(query, conn);
 				com.Parameters.Add("@CustDomainID", custDomainID);
+				com.Parameters.Add("@Mandant", auth.he_customer[0].Mandant);
+				com.Parameters.Add("@Kunde", auth.he_customer[0].Kunde);
 				SqlDataAdapter adap = new SqlDataAdapter(com);
 				DataSet ds = new DataSet();
 				adap.Fill(ds);
@@ -586,14 +605,16 @@ namespace WebServices
 
 				custDataSet.DV_CustDomainTable.AddDV_CustDomainTableRow(storerow);
 
-				Persistence.returnConnection(conn);
-
 				return custDataSet;
 			}
 			catch (Exception ex)
 			{
 				SendErrorMail(this, ex);
 				throw ex;
+			}
+			finally
+			{
+				Persistence.returnConnection(conn);
 			}
 		}
 
@@ -958,10 +979,12 @@ namespace WebServices
 			string actStatus = string.Empty;
 			try
 			{
-				string update = "UPDATE he_customerdomain SET Status = @Status WHERE CustDomainID=@CustDomainID";
+				string update = "UPDATE he_customerdomain SET Status = @Status WHERE CustDomainID=@CustDomainID AND Mandant=@Mandant AND Kunde=@Kunde";
 				SqlCommand updateCom = new SqlCommand(update, con);
 				updateCom.Parameters.Add("@Status", newStatus);
 				updateCom.Parameters.Add("@CustDomainID", custDomainID);
+				updateCom.Parameters.Add("@Mandant", auth.he_customer[0].Mandant);
+				updateCom.Parameters.Add("@Kunde", auth.he_customer[0].Kunde);
 				updateCom.ExecuteNonQuery();
 				}
 			catch (Exception e)
