@@ -142,7 +142,8 @@ public class DomainTests
         Assert.Throws<SoapFault>(() => Call("UpdateDomain", ("auth", other), ("custDomainID", id), ("aRecord", "192.0.2.66"), ("mxRecords", "mx.other.example")));
         Assert.Throws<SoapFault>(() => Call("DeleteDomain", ("auth", other), ("custDomainID", id)));
         Switch(id, "kill_domain", other);
-        Call("UpdateDomainAddress", ("auth", other), ("custDomain", Domain(name, id: id, lastName: "Neumann")));
+        Assert.Equal("false", Call("UpdateDomainAddress", ("auth", other), ("custDomain", Domain(name, id: id, lastName: "Neumann"))).Value);
+        Assert.Equal("", Tasks("ModifyDomainAdr", id));
         Assert.Equal("active,,Musterfrau", Soap.Sql("SELECT Status, ARecord, Nachname FROM he_customerdomain WHERE CustDomainID = " + id));
     }
 

@@ -356,7 +356,9 @@ namespace WebServices
 				updateCom.Parameters.Add("@CustDomainID", custDomain.DV_CustDomainTable[0].CustDomainID);
 				updateCom.Parameters.Add("@Mandant", auth.he_customer[0].Mandant);
 				updateCom.Parameters.Add("@Kunde", auth.he_customer[0].Kunde);
-				updateCom.ExecuteNonQuery();
+				// no row: the domain is not the caller's, no task for it
+				if (updateCom.ExecuteNonQuery() == 0)
+					return false;
 
 				// insert new task for operator CREATE DOMAIN (WEBDOMAIN) domain data change
 				HandleModifyAdrDomainCommand Command = new HandleModifyAdrDomainCommand();
