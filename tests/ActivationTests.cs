@@ -97,6 +97,17 @@ public class ActivationTests
     }
 
     [Fact]
+    public void BindMsisdnBindsTheNumberToTheLoggedOnUsersOwnCustomer()
+    {
+        var (logon, kunde) = Soap.NewCustomer();
+        var (_, other) = Soap.NewCustomer();
+        var msisdn = NewMsisdn(mailboxCount: 3);
+        Soap.Set(logon, "he_customer", "Kunde", other);
+        Assert.Equal("true", Soap.Result(Asmx, "BindMsisdn", ("aads", Authenticate(msisdn, "pw" + msisdn).Nodes().ToArray()), ("customer", Soap.Auth(logon))));
+        Assert.Equal("belvovex," + kunde + ",1", Soap.Sql("SELECT Mandator, Customer, ComPro24State FROM he_msisdn WHERE MSISDN = '" + msisdn + "'"));
+    }
+
+    [Fact]
     public void SendSmsGoesToTheGatewayAddressOfTheNumber()
     {
         var msisdn = NewMsisdn();

@@ -118,10 +118,10 @@ namespace WebServices
 				conn = Persistence.getConnection();
 				sqlTransaction = conn.BeginTransaction();
 
-				BindMsisdnToCustomer(aads, customer, conn, sqlTransaction);
+				BindMsisdnToCustomer(aads, user, conn, sqlTransaction);
 				int msisdnMailboxCount = GetMsisdnMailboxCount(aads.he_msisdn[0].MSISDN, conn, sqlTransaction);
 				
-				IncreaseMailboxCount(customer.he_customer[0].Kunde, customer.he_customer[0].Mandant, msisdnMailboxCount, conn, sqlTransaction);
+				IncreaseMailboxCount(user.he_customer[0].Kunde, user.he_customer[0].Mandant, msisdnMailboxCount, conn, sqlTransaction);
 				sqlTransaction.Commit();
 			}
 			catch (Exception e){
@@ -168,7 +168,7 @@ namespace WebServices
 				throw new SoapException(UserIdNotUniqueException.MSG_USER_ALREADY_EXISTS, SoapException.ClientFaultCode, uide);
 			}
 			catch (Exception e){
-				sqlTransaction.Rollback();
+				if (sqlTransaction.Connection != null) sqlTransaction.Rollback();
 				SendErrorMail(this, e);
 				user = null;
 			}
