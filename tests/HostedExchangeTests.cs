@@ -147,6 +147,26 @@ public class HostedExchangeTests
     }
 
     [Fact]
+    public void AFailureAfterTheCommitIsReportedAsTheCallsOwnError()
+    {
+        // without the SMS text the access SMS fails after the new number is stored
+        var activated = NewNumber();
+        var refreshed = NewNumber();
+        Soap.Exec("UPDATE he_message SET MessageID = 'AF_MSISDN_PWD_BODY_' WHERE MessageID = 'AF_MSISDN_PWD_BODY'");
+        try
+        {
+            Assert.Contains("Error calling Activate", Assert.Throws<SoapFault>(() => Call("Activate", ("msisdn", activated), ("cos", 2), ("status", "active"), ("provider", "Galrotro"))).Message);
+            Assert.Contains("Error calling Refresh", Assert.Throws<SoapFault>(() => Call("Refresh", ("msisdn", refreshed), ("cos", 1), ("status", "active"), ("provider", "Galrotro"))).Message);
+        }
+        finally
+        {
+            Soap.Exec("UPDATE he_message SET MessageID = 'AF_MSISDN_PWD_BODY' WHERE MessageID = 'AF_MSISDN_PWD_BODY_'");
+        }
+        Assert.Equal("2,0,3,-", Row(activated));
+        Assert.Equal("1,0,3,-", Row(refreshed));
+    }
+
+    [Fact]
     public void ACallNeedsATimestampInTheHeader()
     {
         var msisdn = NewNumber();

@@ -140,7 +140,7 @@ namespace WebServices {
 				}
 			}
 			catch (Exception ex) {
-				trans.Rollback();
+				if (trans.Connection != null) trans.Rollback();
 				SendErrorMail(this,ex);
 				if (ex is SoapException) {
 					throw ex;
@@ -411,7 +411,7 @@ namespace WebServices {
 				trans.Commit();
 			}
 			catch (Exception ex) {
-				trans.Rollback();
+				if (trans.Connection != null) trans.Rollback();
 				SendErrorMail(this,ex);
 				if (ex is SoapException) {
 					throw ex;
