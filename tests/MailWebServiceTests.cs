@@ -64,12 +64,10 @@ public class MailWebServiceTests
     }
 
     [Fact]
-    public void SendMailAndSendPwdMailDeliverTheMessage()
+    public void SendMailAndSendPwdMailAreNoWebMethods()
     {
-        var text = Soap.NewName("mail");
-        Assert.Equal("true", Soap.Result(Asmx, "sendMail", ("strMailFrom", "info@kunde.example"), ("strMailTo", "empfaenger@kunde.example"), ("strSubject", "Betreff"), ("strBody", text)));
-        Assert.Contains("From: info@kunde.example", Soap.WaitForText("To: empfaenger@kunde.example", text));
-        Assert.Equal("true", Soap.Result(Asmx, "sendPWDMail", ("strMailTo", "empfaenger@kunde.example"), ("strSubject", "Betreff"), ("strBody", text + "pwd")));
-        Assert.Contains("From: admin@hosting.example", Soap.WaitForText("To: empfaenger@kunde.example", text + "pwd"));
+        // sendPWD, sendSMS and the HSP order mails use them in the service; over SOAP they would relay any mail
+        Assert.Throws<SoapFault>(() => Soap.Result(Asmx, "sendMail", ("strMailFrom", "info@kunde.example"), ("strMailTo", "empfaenger@kunde.example"), ("strSubject", "Betreff"), ("strBody", "Text")));
+        Assert.Throws<SoapFault>(() => Soap.Result(Asmx, "sendPWDMail", ("strMailTo", "empfaenger@kunde.example"), ("strSubject", "Betreff"), ("strBody", "Text")));
     }
 }

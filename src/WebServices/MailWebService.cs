@@ -46,11 +46,12 @@ namespace WebServices
             string strBody = string.Empty;
             string strFilename = string.Empty;
             ParameterWebService PWS = new ParameterWebService();
+            SqlConnection SQLCon = null;
             try
             {
                 bool bSend = false;
                 AdminUserDataSet DS = new AdminUserDataSet();
-                SqlConnection SQLCon = Common.Persistence.getConnection();
+                SQLCon = Common.Persistence.getConnection();
 				
                 #region get User
                 string SQLText = "SELECT * FROM he_User WHERE MANDANT=@Mandant AND NAME=@Name";
@@ -64,8 +65,6 @@ namespace WebServices
                 SQLCom.CommandText = SQLText;
                 SQLCom.Parameters.Add("@Kunde", DS.AdminUserTable[0].Kunde);
                 SQLAd.Fill(DS.AdminCustomerAddress);
-
-                Common.Persistence.returnConnection(SQLCon);
 				
                 foreach (AdminUserDataSet.AdminUserTableRow dr in DS.AdminUserTable)
                 {
@@ -139,6 +138,10 @@ namespace WebServices
                 Common.Logging newLog = new Common.Logging(0,"vergessenes PWD senden",string.Empty,string.Empty,"Fehler",e.Message,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
                 SendErrorMail(this,e);
                 return false;
+            }
+            finally
+            {
+                Common.Persistence.returnConnection(SQLCon);
             }
         }
 
@@ -230,7 +233,6 @@ namespace WebServices
 
         }
 
-        [WebMethod]
         public bool sendPWDMail(string strMailTo, string strSubject, string strBody)
         {
             return sendMail(System.Configuration.ConfigurationSettings.AppSettings.Get("Administrator_Email"), strMailTo, strSubject, strBody);
@@ -241,7 +243,6 @@ namespace WebServices
             return sendMail(System.Configuration.ConfigurationSettings.AppSettings.Get("Administrator_Email"), strMailTo, strSubject, strBody, strFilename);
         }
 
-        [WebMethod]
         public bool sendMail(string strMailFrom, string strMailTo, string strSubject, string strBody)
         {
             return sendMail(strMailFrom, strMailTo, strSubject, strBody, null);
