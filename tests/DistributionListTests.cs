@@ -83,6 +83,17 @@ public class DistributionListTests
     }
 
     [Fact]
+    public void FindByIdAndRemoveTakeANameWithQuotes()
+    {
+        var kunde = Soap.NewCustomerWithLimits();
+        Soap.Ldap("ldapadd", $"dn: CN=Team \\\"Nord\\\",{Ou(kunde)}\nobjectClass: top\nobjectClass: group\ncn: Team \"Nord\"\ndescription: Liste Nord\n");
+        var list = Soap.Call(Asmx, "findById", ("s_displayname", "Team \"Nord\""), ("ds_user", Soap.Auth(kunde))).Element(Soap.Ns + "findByIdResult");
+        Assert.Equal(new[] { "Liste Nord" }, Soap.Values(list, "he_DistributionList", "Description"));
+        Assert.Equal("true", Soap.Result(Asmx, "remove", ("ds_dl", List(kunde, "Team \"Nord\"", "")), ("ds_user", Soap.Auth(kunde))));
+        Assert.Equal("", Soap.LdapSearch($"CN=Team \\\"Nord\\\",{Ou(kunde)}"));
+    }
+
+    [Fact]
     public void TheListLimitCountsOnlyTheCustomersOwnListsAndMinusOneIsUnlimited()
     {
         var kunde = Soap.NewCustomerWithLimits(maxLists: 1);

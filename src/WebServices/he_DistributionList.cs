@@ -28,6 +28,16 @@ namespace WebServices
 			hl_login=new he_login();		
 		}
 
+		/// <summary>
+		/// Maskiert Backslash und Anführungszeichen für einen in Anführungszeichen gesetzten RDN-Wert.
+		/// </summary>
+		private static string EscapeDnValue(string value)
+		{
+			if (value == null)
+				return value;
+			return value.Replace("\\", "\\\\").Replace("\"", "\\\"");
+		}
+
 		#region Component Designer generierter Code
 		
 		/// <summary>
@@ -109,7 +119,7 @@ namespace WebServices
 
 				DS_DistributionList.he_DistributionListRow dlr =ds_dl.he_DistributionList[0];
 				
-				string path=String.Format("CN=\"{0}\", OU={1}, {2}",dlr.Name,ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
+				string path=String.Format("CN=\"{0}\", OU={1}, {2}",EscapeDnValue(dlr.Name),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
 
 				Group dl=Common.CDOGroup.getGroupByPath(path);
 				Group old=Common.CDOGroup.getGroupByPath(path);
@@ -126,7 +136,7 @@ namespace WebServices
 				foreach (System.Data.DataRow rr in dlr.GetChildRows("he_DistributionList_User"))
 				{
 					u=(DS_DistributionList.UserRow)rr;
-					dl.members.Add(String.Format("CN=\"{0}\", OU={1}, {2}",u.displayName,ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD));
+					dl.members.Add(String.Format("CN=\"{0}\", OU={1}, {2}",EscapeDnValue(u.displayName),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD));
 				}
 				
 
@@ -154,6 +164,10 @@ namespace WebServices
 				catch (Exception)
 				{
 					company_id=142;
+				}
+				finally
+				{
+					Persistence.returnConnection(dbconn);
 				}
 				Task t=new Task();
 
@@ -197,7 +211,7 @@ namespace WebServices
 
 				DS_DistributionList.he_DistributionListRow dlr =ds_dl.he_DistributionList[0];
 				
-				string path=String.Format("CN=\"{0}\", OU={1}, {2}",dlr.Name,ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
+				string path=String.Format("CN=\"{0}\", OU={1}, {2}",EscapeDnValue(dlr.Name),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
 
 				dl.description=dlr.Description;
 				dl.displayname=dlr.Name;
@@ -216,7 +230,7 @@ namespace WebServices
 				foreach (System.Data.DataRow rr in dlr.GetChildRows("he_DistributionList_User"))
 				{
 					u=(DS_DistributionList.UserRow)rr;
-					dl.members.Add(String.Format("CN=\"{0}\", OU={1}, {2}",u.displayName,ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD));
+					dl.members.Add(String.Format("CN=\"{0}\", OU={1}, {2}",EscapeDnValue(u.displayName),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD));
 				}
 			
 
@@ -263,6 +277,10 @@ namespace WebServices
 				{
 					company_id=142;
 				}
+				finally
+				{
+					Persistence.returnConnection(dbconn);
+				}
 				Task t=new Task();
 
 				t.AdminUserId="0";
@@ -304,7 +322,7 @@ namespace WebServices
 
 				DS_DistributionList.he_DistributionListRow dlr=ds_dl.he_DistributionList[0];
 
-				string path=String.Format("CN=\"{0}\", OU={1}, {2}",dlr.Name,ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
+				string path=String.Format("CN=\"{0}\", OU={1}, {2}",EscapeDnValue(dlr.Name),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
 
 				CDOUser.deleteTree(path);	
 				return true;	
@@ -331,7 +349,7 @@ namespace WebServices
 				this.hl_login.check_logon(ds_user);
 
 
-				string ou=String.Format("CN=\"{0}\", OU={1}, {2}",s_displayname, ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
+				string ou=String.Format("CN=\"{0}\", OU={1}, {2}",EscapeDnValue(s_displayname), ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
 				
 				Group dl=Common.CDOGroup.getGroupByPath(ou);
 
