@@ -185,6 +185,10 @@ namespace WebServices
                 {
                     CompanyID=142; //Kunden ohne company werden auf demo gestellt
                 }
+                finally
+                {
+                    Persistence.returnConnection(cnn);
+                }
 
                 Task t=new Task();
                 t.AdminUserId="0";
@@ -262,6 +266,10 @@ namespace WebServices
                 catch (Exception ex)
                 {
                     CompanyID=142; //Kunden ohne company werden auf demo gestellt
+                }
+                finally
+                {
+                    Persistence.returnConnection(cnn);
                 }
 
 
