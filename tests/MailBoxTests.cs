@@ -118,6 +118,8 @@ public class MailBoxTests
         foreach (var part in new[] { "<Action>Modify</Action>", "<Action>ModifyCalendarPermissions</Action>", "<UserId>mmuster</UserId><ForUserId>mmuster</ForUserId>",
             "<password>Neu123</password>", "<Action>ModifyColleagueAuthorizations</Action>", "<ForUserId>eeins</ForUserId>", "<Action>Delete</Action>" })
             Assert.Contains(part, data);
+        // every command names the customer's own company
+        Assert.DoesNotContain("musterfirma", data);
     }
 
     [Fact]
@@ -201,5 +203,6 @@ public class MailBoxTests
             "<DefaultStore>CN=Resource Store (EXCH01)", "<Action>ModifyResource</Action>", "<Action>ModifyResourcePermissions</Action>",
             "<ForUserId>mmuster</ForUserId>", "<Action>DeleteResource</Action>" })
             Assert.Contains(part, data);
+        Assert.DoesNotContain("musterfirma", data);
     }
 }

@@ -371,6 +371,7 @@ namespace WebServices
 				MailBoxDataset.UserRow rowU = mailBox.User[0];
 				Common.User u = materializeUser(rowU);
 				u.password = pwd;
+				materializeCompany(u, autentification.he_customer[0]);
 				Common.HandleMsg24MailboxCommand cmd = new Common.HandleMsg24MailboxCommand();
 				cmd.Action = Common.MailboxAction.Modify;
 				cmd.User = u;
@@ -417,6 +418,7 @@ namespace WebServices
 				Common.HandleMsg24MailboxCommand cmd = new Common.HandleMsg24MailboxCommand();
 				cmd.Action = Common.MailboxAction.ModifyCalendarPermissions;
 				cmd.User = materializeUser(mailBoxCalendarPermissions.User[0]);
+				materializeCompany(cmd.User, autentification.he_customer[0]);
 				cmd.Customer = autentification.he_customer[0].Kunde;
 				cmd.Permissions = materializePermissions(mailBoxCalendarPermissions.Permissions);
 				cmd.Mandator = autentification.he_customer[0].Mandant;
@@ -738,6 +740,7 @@ namespace WebServices
 				MailBoxDataset.UserRow rowU = resource.User[0];
 				Common.User u = materializeUser(rowU);
 				u.UserId = string.Empty;
+				materializeCompany(u, autentification.he_customer[0]);
 
 				u.protocolHTTP = true;
 				u.protocolIMAP4 = false;
@@ -838,6 +841,7 @@ namespace WebServices
 				MailBoxDataset.UserRow rowU = mailBox.User[0];
 				Common.User u = materializeUser(rowU);
 				u.password = null;
+				materializeCompany(u, autentification.he_customer[0]);
 				u.RmbType = rowU.ResourceTypeId + RMB_TYPE_DELIMITER + rowU.ResourceTypeText;
 				Common.HandleMsg24MailboxCommand cmd = new Common.HandleMsg24MailboxCommand();
 				cmd.Action = Common.MailboxAction.ModifyResource;
@@ -975,6 +979,7 @@ namespace WebServices
 				Common.HandleMsg24MailboxCommand cmd = new Common.HandleMsg24MailboxCommand();
 				cmd.Action = Common.MailboxAction.ModifyResourcePermissions;
 				cmd.User = materializeUser(resourcePermissions.User[0]);
+				materializeCompany(cmd.User, autentification.he_customer[0]);
 				cmd.Customer = autentification.he_customer[0].Kunde;
 				cmd.Permissions = materializePermissions(resourcePermissions.Permissions);
 				cmd.Mandator = autentification.he_customer[0].Mandant;
@@ -1233,6 +1238,7 @@ namespace WebServices
 				Common.HandleMsg24MailboxCommand cmd = new Common.HandleMsg24MailboxCommand();
 				cmd.Action = Common.MailboxAction.ModifyColleagueAuthorizations;
 				cmd.User = materializeUser(collAuths.User[0]);
+				materializeCompany(cmd.User, autentification.he_customer[0]);
 				cmd.Customer = autentification.he_customer[0].Kunde;
 				cmd.Permissions = materializePermissions(collAuths.Permissions);
 				cmd.Mandator = autentification.he_customer[0].Mandant;
