@@ -12,8 +12,6 @@ namespace WebServices
             {
                 if (System.Net.Security.SslPolicyErrors.None == sslerror)
                     return true;
-                else if (cert.GetIssuerName() == "DC=example, DC=local, CN=internal-ca01")
-                    return true;
                 else
                     return false;
             };
