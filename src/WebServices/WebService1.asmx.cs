@@ -50,7 +50,14 @@ namespace WebServices
             OpenDB();
             cmd.CommandText = sql;
             cmd.CommandType = type;
-            count = cmd.ExecuteNonQuery();
+            try
+            {
+                count = cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                CloseDB();
+            }
             return count;
         }
         [WebMethod]
@@ -74,7 +81,14 @@ namespace WebServices
             cmd.Parameters.AddRange(pars);
             cmd.CommandType = CommandType.StoredProcedure;
             OpenDB();
-            count = cmd.ExecuteNonQuery();
+            try
+            {
+                count = cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                CloseDB();
+            }
             return count;
         }
         [WebMethod]
