@@ -61,9 +61,12 @@ public class SharePointTests
     {
         var (logon, kunde) = Soap.NewCustomer();
         var url = Site(kunde, "wiki", "Wiki", "3");
+        var foreign = Site(kunde + "X", "wiki", "Fremd");
         var site = Soap.Rows(Call("findById", ("id", Text(url)), ("auth", Soap.Auth(logon))), "Reference").Single();
         Assert.Equal("Wiki,3,http://sharepoint.hosting.example" + url, Column(site, "Title") + "," + Column(site, "StorageSpaceId") + "," + Column(site, "Link"));
-        Assert.Equal("Wiki", Column(Soap.Rows(Call("findSub", ("pattern", "^/sites/" + kunde + "_w"), ("auth", Soap.Auth(logon))), "Reference").Single(), "Title"));
+        // another customer's site is neither listed nor read
+        Assert.Equal("Wiki", Column(Soap.Rows(Call("findSub", ("pattern", "^/sites/" + kunde + ".*_wiki"), ("auth", Soap.Auth(logon))), "Reference").Single(), "Title"));
+        Assert.Empty(Soap.Rows(Call("findById", ("id", Text(foreign)), ("auth", Soap.Auth(logon))), "Reference"));
         Assert.Throws<SoapFault>(() => Call("findById", ("id", Text("/sites/" + kunde + "_none")), ("auth", Soap.Auth(logon))));
     }
 
@@ -82,6 +85,8 @@ public class SharePointTests
         Soap.Exec("INSERT INTO he_customerdomain (Mandant, Kunde, DomainName, DomainType, Status) VALUES ('belvovex', '" + kunde + "', '" + domain + "', '3rd', 'active')");
         var domainId = Soap.Sql("SELECT CustDomainID FROM he_customerdomain WHERE DomainName = '" + domain + "'");
         var link = "http://sharepoint.hosting.example/sites/" + kunde + "_team";
+        // another customer's alias of the same site name stays as it is
+        Soap.Exec("INSERT INTO he_sharepointalias (Mandant, Kunde, SharepointSiteId, CustDomainId) VALUES ('belvovex', '" + kunde + "X', 'team', 4711)");
         // the front end names the alias of the new site in the login context
         var auth = Soap.Auth(logon);
         var context = (XElement)auth[1];
@@ -99,6 +104,7 @@ public class SharePointTests
 
         Assert.Equal(domainId, Soap.Result(Asmx, "GetSharepointAliasId", ("sUri", "team"), ("auth", Soap.Auth(logon))));
         Assert.Equal("-1", Soap.Result(Asmx, "GetSharepointAliasId", ("sUri", "other"), ("auth", Soap.Auth(logon))));
+        Assert.Equal("4711", Soap.Sql("SELECT CustDomainId FROM he_sharepointalias WHERE Kunde = '" + kunde + "X'"));
         Assert.Equal(link, Soap.Result(Asmx, "findUrlByAlias", ("sAlias", domain)));
         // the domain is used by the alias now: offered only for that alias itself
         Assert.Empty(Soap.Rows(Call("GetReducedDomainList", ("auth", Soap.Auth(logon)), ("DomainId", -1)), "CustomerDomain"));
@@ -115,7 +121,7 @@ public class SharePointTests
         Assert.Equal("true", Soap.Result(Asmx, "change", ("sharePointReference", Reference(like, link, "2", kunde)), ("auth", Soap.Auth(logon))));
         var task = LastTask(kunde);
         Assert.Contains("<Action>ChangeSite</Action>", task);
-        Assert.Contains("<Quota>2</Quota>", task);
+        Assert.Contains("<Quota>1 GB</Quota>", task);
         Assert.Equal("true", Soap.Result(Asmx, "remove", ("sharePointReference", Reference(like, link, "2", kunde)), ("auth", Soap.Auth(logon))));
         Assert.Contains("<Action>DeleteSite</Action>", LastTask(kunde));
         Assert.Contains("<Link>" + link + "</Link>", LastTask(kunde));
@@ -174,8 +180,10 @@ public class SharePointTests
     {
         var (logon, kunde) = Soap.NewCustomer();
         Site(kunde, "team", "Team");
+        Soap.Exec("INSERT INTO he_sharepointalias (Mandant, Kunde, SharepointSiteId, CustDomainId) VALUES ('belvovex', '" + kunde + "', 'team', 4711)");
         var like = Call("find", ("pattern", ""), ("auth", Soap.Auth(logon)));
         Soap.Set(logon, "he_User", "Password", "wrong");
+        Assert.Equal("-1", Soap.Result(Asmx, "GetSharepointAliasId", ("sUri", "team"), ("auth", Soap.Auth(logon))));
         Assert.Equal("false", Soap.Result(Asmx, "add", ("sharePointReference", Reference(like, "x", "1", kunde)), ("auth", Soap.Auth(logon))));
         Assert.Null(Call("find", ("pattern", ""), ("auth", Soap.Auth(logon))));
         Assert.Equal("0", Soap.Result(Asmx, "count", ("auth", Soap.Auth(logon))));

@@ -95,9 +95,11 @@ namespace WebServices {
 					int   CustDomainId = (int) auth.SharepointAliasTable.Rows[0]["CustDomainId"];
 					string SiteId = GetSharepointSiteName( (string) auth.SharepointAliasTable.Rows[0]["SharepointSiteId"], auth.he_User[0].Kunde );
 					int 		enty_count=0;
-					string    SQL = "SELECT * FROM he_sharepointalias WHERE SharepointSiteId = @SiteId";
+					string    SQL = "SELECT * FROM he_sharepointalias WHERE SharepointSiteId = @SiteId AND Mandant = @Mandant AND Kunde = @Kunde";
 					SqlCommand dbCommand  = new SqlCommand( SQL, dbConnection );
 					dbCommand.Parameters.Add( "@SiteId", SiteId );
+					dbCommand.Parameters.Add( "@Mandant", auth.he_User[0].Mandant );
+					dbCommand.Parameters.Add( "@Kunde", auth.he_User[0].Kunde );
 					using ( SqlDataReader dataReader = dbCommand.ExecuteReader() )
 					{
 						while ( dataReader.Read() )
@@ -110,7 +112,7 @@ namespace WebServices {
 					}
 					if(enty_count>0)
 					{
-						SQL = "UPDATE he_sharepointalias SET CustDomainId = @DomainId WHERE SharepointSiteId = @SiteId";
+						SQL = "UPDATE he_sharepointalias SET CustDomainId = @DomainId WHERE SharepointSiteId = @SiteId AND Mandant = @Mandant AND Kunde = @Kunde";
 					}
 					else
 					{
@@ -139,6 +141,10 @@ namespace WebServices {
         [WebMethod]
         public int GetSharepointAliasId( string sUri,  DS_User auth )
         {
+            if ( ! IsAuthenticated( auth ) ) {
+                return -1;
+            }
+
             SqlConnection dbConnection = Persistence.getConnection();
             int  CustDomainId = -1;
             try
@@ -236,7 +242,7 @@ namespace WebServices {
             	    Site site = new Site();
             	    
             	    
-            	    site.Quota              =     sharePointReference.Reference[0].StorageSpaceId;
+            	    site.Quota              =     getParameter( auth ).StorageSpace.FindByID( sharePointReference.Reference[0].StorageSpaceId ).Name;
 					site.Link               =     sharePointReference.Reference[0].Link;
 					site.Title              =     sharePointReference.Reference[0].Title;
 					site.Language           =     Convert.ToUInt32( sharePointReference.Reference[0].LanguageId, 10 );
@@ -443,6 +449,12 @@ namespace WebServices {
             try {
                 SharePointReference             sharePointReference             =    new SharePointReference();
                 SharePointUtil                  sharePointUtil = new SharePointUtil();
+
+                // nur Sites des angemeldeten Kunden: ihr Pfad beginnt mit dem von SharePoint_Link und "/<Kunde>_"
+                string sitePath = new Uri( new Uri( GlobalConfig.Instance.ConfigData.SharePoint_Link ), id.ToString () ).AbsolutePath;
+                if ( ! sitePath.StartsWith( new Uri( GlobalConfig.Instance.ConfigData.SharePoint_Link ).AbsolutePath.TrimEnd( '/' ) + "/" + auth.he_customer[0].Kunde + "_", StringComparison.OrdinalIgnoreCase ) ) {
+                    return sharePointReference;
+                }
 
                 string language = null, link = null, title = null, template = null, storageSpaceId = null;
                 ArrayList permission = null;
