@@ -6,12 +6,12 @@ public class SharepointBestellungTests
 {
     const string Asmx = "SharepointBestellung.asmx";
 
-    /// An order as the order form sends it; Kommentar left out.
-    static object[] Order(string id) => Soap.DataSet(Soap.Call(Asmx, "getHSPBestellung", ("ID", "none")).Element(Soap.Ns + "getHSPBestellungResult"),
+    /// An order as the order form sends it; Kommentar (and without fax, Fax) left out.
+    static object[] Order(string id, bool fax = true) => Soap.DataSet(Soap.Call(Asmx, "getHSPBestellung", ("ID", "none")).Element(Soap.Ns + "getHSPBestellungResult"),
         ("hsp_bestellung", new (string, object)[] { ("ID", id), ("SLA", "Gold"), ("Anrede", "Frau"), ("Vorname", "Eva"), ("Nachname", "Schmidt"),
             ("Firma", "Schmidt GmbH"), ("Position", "IT"), ("EMail", id + "@kunde.example"), ("Telefonnummer", "030 123"), ("Fax", "030 124"), ("Strasse", "Hauptstr. 1"),
             ("PLZ", "10115"), ("Ort", "Berlin"), ("Bundesland", "Berlin"), ("Staat", "DE"), ("TR_Name", "schmidt.example"), ("TR_InhaberName", "Eva Schmidt"),
-            ("TR_InhaberEMail", "eva@schmidt.example") }));
+            ("TR_InhaberEMail", "eva@schmidt.example") }.Where(c => fax || c.Item1 != "Fax").ToArray()));
 
     static string Stored(string id) => Soap.Sql("SELECT Status, Nachname, Fax, Kommentar FROM hsp_bestellung WHERE ID = '" + id + "'");
 
@@ -39,14 +39,14 @@ public class SharepointBestellungTests
     }
 
     [Fact]
-    public void ProcessConfirmationConfirmsAndMailsTheAccessData()
+    public void AnOrderWithoutFaxIsConfirmedAndMailedToTheApplicantAndTheAdmin()
     {
         var id = Soap.NewName("hsp");
-        Soap.Result(Asmx, "addHSPBestellung", ("HSPBestellung", Order(id)));
-        Assert.Equal("true", Soap.Result(Asmx, "process_HSP_confirmation", ("HSPBestellung", Order(id)), ("loginname", "login" + id), ("passwort", "Geheim1")));
+        Assert.Equal("true", Soap.Result(Asmx, "addHSPBestellung", ("HSPBestellung", Order(id, fax: false))));
+        Assert.NotNull(Soap.WaitForText("To: " + id + "@kunde.example", "bestaetigen.aspx?id=" + id));
+        Assert.Equal("true", Soap.Result(Asmx, "process_HSP_confirmation", ("HSPBestellung", Order(id, fax: false)), ("loginname", "login" + id), ("passwort", "Geheim1")));
         Assert.StartsWith("1,", Stored(id));
         Assert.NotNull(Soap.WaitForText("To: " + id + "@kunde.example", "Benutzer: login" + id, "Passwort: Geheim1"));
-        // the mail "to the admin" goes to the applicant as well (SharepointBestellung.asmx.cs:313)
-        Assert.NotNull(Soap.WaitForText("To: " + id + "@kunde.example", "Benutzer login" + id + " Passwort Geheim1", "schmidt.example"));
+        Assert.NotNull(Soap.WaitForText("To: admin@hosting.example", "Benutzer login" + id + " Passwort Geheim1", "E-Mail: " + id + "@kunde.example"));
     }
 }
