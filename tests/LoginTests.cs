@@ -58,6 +58,9 @@ public class LoginTests
         Soap.Set(other, "he_customer", "Kunde", "BEL1000");
         Assert.Contains("Usercontext fehlerhaft", Assert.Throws<SoapFault>(() => Soap.Call(Asmx, "findAll", ("auth", Soap.Auth(other)))).Message);
         Assert.Equal("false", Soap.Result("MailWebService.asmx", "sendSMS", ("betreff", "x"), ("Message", "x"), ("number", "0170"), ("strLanguage", "de"), ("auth", Soap.Auth(other))));
+        Soap.Set(other, "he_customer", "Kunde", kunde);
+        Soap.Set(other, "he_User", "Kunde", "BEL1000");
+        Assert.Equal("false", Soap.Result("MailWebService.asmx", "sendSMS", ("betreff", "x"), ("Message", "x"), ("number", "0170"), ("strLanguage", "de"), ("auth", Soap.Auth(other))));
     }
 
     [Fact]

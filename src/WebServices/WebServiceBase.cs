@@ -15,7 +15,7 @@ namespace WebServices
 			}
 			he_login service = new he_login();
 			DS_User user = service.he_logon(auth.he_User[0].Mandant, auth.he_User[0].Name, auth.he_User[0].Password);
-			return user != null && user.he_User.Rows.Count == 1 && user.he_customer[0].Kunde == auth.he_customer[0].Kunde
+			return user != null && user.he_User.Rows.Count == 1 && user.he_User[0].Kunde == auth.he_User[0].Kunde && user.he_customer[0].Kunde == auth.he_customer[0].Kunde
 				&& user.he_customer[0].Mandant == auth.he_customer[0].Mandant && user.he_mandant[0].MANDANT == auth.he_mandant[0].MANDANT;
 		}
 
