@@ -28,16 +28,6 @@ namespace WebServices
 			hl_login=new he_login();		
 		}
 
-		/// <summary>
-		/// Maskiert Backslash und Anführungszeichen für einen in Anführungszeichen gesetzten RDN-Wert.
-		/// </summary>
-		private static string EscapeDnValue(string value)
-		{
-			if (value == null)
-				return value;
-			return value.Replace("\\", "\\\\").Replace("\"", "\\\"");
-		}
-
 		#region Component Designer generierter Code
 		
 		/// <summary>
@@ -119,7 +109,7 @@ namespace WebServices
 
 				DS_DistributionList.he_DistributionListRow dlr =ds_dl.he_DistributionList[0];
 				
-				string path=String.Format("CN=\"{0}\", OU={1}, {2}",EscapeDnValue(dlr.Name),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
+				string path=String.Format("CN=\"{0}\", OU={1}, {2}",he_contact.EscapeDnValue(dlr.Name),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
 
 				Group dl=Common.CDOGroup.getGroupByPath(path);
 				Group old=Common.CDOGroup.getGroupByPath(path);
@@ -136,7 +126,7 @@ namespace WebServices
 				foreach (System.Data.DataRow rr in dlr.GetChildRows("he_DistributionList_User"))
 				{
 					u=(DS_DistributionList.UserRow)rr;
-					dl.members.Add(String.Format("CN=\"{0}\", OU={1}, {2}",EscapeDnValue(u.displayName),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD));
+					dl.members.Add(String.Format("CN=\"{0}\", OU={1}, {2}",he_contact.EscapeDnValue(u.displayName),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD));
 				}
 				
 
@@ -211,7 +201,7 @@ namespace WebServices
 
 				DS_DistributionList.he_DistributionListRow dlr =ds_dl.he_DistributionList[0];
 				
-				string path=String.Format("CN=\"{0}\", OU={1}, {2}",EscapeDnValue(dlr.Name),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
+				string path=String.Format("CN=\"{0}\", OU={1}, {2}",he_contact.EscapeDnValue(dlr.Name),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
 
 				dl.description=dlr.Description;
 				dl.displayname=dlr.Name;
@@ -230,7 +220,7 @@ namespace WebServices
 				foreach (System.Data.DataRow rr in dlr.GetChildRows("he_DistributionList_User"))
 				{
 					u=(DS_DistributionList.UserRow)rr;
-					dl.members.Add(String.Format("CN=\"{0}\", OU={1}, {2}",EscapeDnValue(u.displayName),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD));
+					dl.members.Add(String.Format("CN=\"{0}\", OU={1}, {2}",he_contact.EscapeDnValue(u.displayName),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD));
 				}
 			
 
@@ -322,7 +312,7 @@ namespace WebServices
 
 				DS_DistributionList.he_DistributionListRow dlr=ds_dl.he_DistributionList[0];
 
-				string path=String.Format("CN=\"{0}\", OU={1}, {2}",EscapeDnValue(dlr.Name),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
+				string path=String.Format("CN=\"{0}\", OU={1}, {2}",he_contact.EscapeDnValue(dlr.Name),ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
 
 				CDOUser.deleteTree(path);	
 				return true;	
@@ -349,7 +339,7 @@ namespace WebServices
 				this.hl_login.check_logon(ds_user);
 
 
-				string ou=String.Format("CN=\"{0}\", OU={1}, {2}",EscapeDnValue(s_displayname), ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
+				string ou=String.Format("CN=\"{0}\", OU={1}, {2}",he_contact.EscapeDnValue(s_displayname), ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
 				
 				Group dl=Common.CDOGroup.getGroupByPath(ou);
 

@@ -47,7 +47,7 @@ namespace WebServices
         /// <summary>
         /// Maskiert Backslash und Anführungszeichen für einen in Anführungszeichen gesetzten RDN-Wert.
         /// </summary>
-        private static string EscapeDnValue(string value)
+        internal static string EscapeDnValue(string value)
         {
             if (value == null)
                 return value;
