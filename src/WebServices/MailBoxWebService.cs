@@ -1037,7 +1037,7 @@ namespace WebServices
 		private void log(string action, string attributesStart, string attributesEnd, string status, string msg, string userid,
 			object stateBefore, object stateAfter) 
 		{
-			Common.Logging l = new Common.Logging((long)0, action, attributesStart, attributesEnd, status, msg, string.Empty, string.Empty, string.Empty, string.Empty, userid, stateBefore, stateAfter);
+			Common.Logging l = new Common.Logging(0, action, attributesStart, attributesEnd, status, msg, string.Empty, string.Empty, string.Empty, string.Empty, userid, stateBefore, stateAfter);
 			l.insert();
 		}
 

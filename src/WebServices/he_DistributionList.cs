@@ -207,9 +207,9 @@ namespace WebServices
 				dl.displayname=dlr.Name;
 				dl.info=dlr.Notes;
 				dl.email=dlr.eMail;
-				((ObjectBase)dl).emails=new ArrayList();
+				dl.emails=new ArrayList();
 				
-				((ObjectBase)dl).emails.Add(((ObjectBase)dl).email);
+				dl.emails.Add(dl.email);
 				dl.OUFull=path;
 				dl.OUFolder=string.Format("OU={1}, {2}",dlr.Name,ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
 				dl.racf=dlr.Name;
@@ -234,7 +234,7 @@ namespace WebServices
 					a=(DS_DistributionList.eMailsRow)rr;
 					dl.emails.Add(a.eMail);
 				}
-				((ObjectBase)dl).memberof=new ArrayList();
+				dl.memberof=new ArrayList();
 
 				string name = dlr.Name;
 
@@ -247,7 +247,7 @@ namespace WebServices
 						(name != group_all_users))
 				{
 
-					((ObjectBase)dl).memberof.Add(String.Format("CN=GRP_{1}_ADRESSBUCH, OU={1}, {2}",dlr.Name,ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD));
+					dl.memberof.Add(String.Format("CN=GRP_{1}_ADRESSBUCH, OU={1}, {2}",dlr.Name,ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD));
 				}
 
 
@@ -347,10 +347,10 @@ namespace WebServices
 				
 				DS_DistributionList.he_DistributionListRow dlr=dls.he_DistributionList.Newhe_DistributionListRow();
 
-				dlr.Description = ((ObjectBase)dl).description;
-				dlr.Name = ((ObjectBase)dl).displayname;
+				dlr.Description = dl.description;
+				dlr.Name = dl.displayname;
 				dlr.Notes = dl.info;
-				dlr.eMail = ((ObjectBase)dl).email;
+				dlr.eMail = dl.email;
 
 				dls.he_DistributionList.Addhe_DistributionListRow(dlr);
 
@@ -365,7 +365,7 @@ namespace WebServices
 					dls.User.AddUserRow(ur);
 				}
 
-				foreach(string u in ((ObjectBase)dl).emails)
+				foreach(string u in dl.emails)
 				{
 					DS_DistributionList.eMailsRow ur=dls.eMails.NeweMailsRow();
 					ur.SetParentRow(dlr);

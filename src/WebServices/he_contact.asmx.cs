@@ -353,9 +353,9 @@ namespace WebServices
                 //eMail		
                 foreach(string email in c.emails)
                 {
-                    if(((string)email).Substring(0,5) == "SMTP:")
+                    if(email.Substring(0,5) == "SMTP:")
                     {
-                        C_row.eMail = ((string)email).Substring (5);
+                        C_row.eMail = email.Substring (5);
                     }
                 }
             }
