@@ -48,8 +48,7 @@ namespace WebServices
 				long iMaxMailbox = auth.he_customer[0].MAX_USER_MAILBOXES;
 				if (iMaxMailbox == -1) return false;
 				long iCurMailboxCount = Common.CDOUser.getCurrentMailboxCount(string.Format(@"OU={0},{1}", auth.he_customer[0].Kunde, auth.he_mandant[0].LDAP_PFAD));
-				bool blnRetVal = iCurMailboxCount >= iMaxMailbox;
-				return blnRetVal;
+				return iCurMailboxCount >= iMaxMailbox;
 			}
 			catch (Exception e)
 			{
@@ -716,8 +715,7 @@ namespace WebServices
 				long iMaxMailbox = auth.he_customer[0].MAX_RESOURCE_MAILBOXES;
 				if (iMaxMailbox == -1) return false;
 				long iCurMailboxCount = Common.CDOUser.GetCurrentResourceMailboxCount(string.Format(@"OU={0},{1}", auth.he_customer[0].Kunde, auth.he_mandant[0].LDAP_PFAD));
-				bool blnRetVal = iCurMailboxCount >= iMaxMailbox;
-				return blnRetVal;
+				return iCurMailboxCount >= iMaxMailbox;
 			}
 			catch (Exception e)
 			{

@@ -135,7 +135,7 @@ namespace WebServices
             }
             catch(Exception e)
             {
-                Common.Logging newLog = new Common.Logging(0,"vergessenes PWD senden",string.Empty,string.Empty,"Fehler",e.Message,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
+                new Common.Logging(0,"vergessenes PWD senden",string.Empty,string.Empty,"Fehler",e.Message,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
                 SendErrorMail(this,e);
                 return false;
             }
@@ -216,7 +216,7 @@ namespace WebServices
             }
             catch(Exception e)
             {
-                Common.Logging newLog = new Common.Logging(0,"vergessenes PWD senden",string.Empty,string.Empty,"Fehler",e.Message,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
+                new Common.Logging(0,"vergessenes PWD senden",string.Empty,string.Empty,"Fehler",e.Message,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty);
                 SendErrorMail(this,e);
                 return false;
             }
@@ -250,7 +250,6 @@ namespace WebServices
 
         public bool sendMail(string strMailFrom, string strMailTo, string strSubject, string strBody,  string strFilename)
         {
-            bool bSend = true;
             try
             {
                 MailMessage PwdMail = new MailMessage();
@@ -269,7 +268,7 @@ namespace WebServices
                 SendErrorMail(this,e);
                 return false;
             }
-            return bSend;
+            return true;
         }
 	}
 }

@@ -82,9 +82,7 @@ namespace WebServices
 					                                                                                 auth.he_customer[0].Kunde);
 
 				// If the maximum limit has been reached, return true.
-				bool LimitReached = currrent_DistributionCount >= max_DistributionCount;
-
-				return LimitReached;
+				return currrent_DistributionCount >= max_DistributionCount;
 			}
 			catch (Exception ex)
 			{
