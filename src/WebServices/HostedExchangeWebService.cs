@@ -437,8 +437,8 @@ namespace WebServices {
 				SoapException.DetailElementName.Name, 
 				SoapException.DetailElementName.Namespace);
 
-			XmlNode invalidTicket = xmldocument.CreateTextNode(detailedInfo);
-			detail.AppendChild(invalidTicket);
+			XmlNode detailText = xmldocument.CreateTextNode(detailedInfo);
+			detail.AppendChild(detailText);
 
 			return detail;
 		}

@@ -76,13 +76,13 @@ namespace WebServices
 					return false;
 				}
 
-				long currrent_DistributionCount = Common.CDOGroup.GetCurrentDistributionListCount(string.Format("OU={0},{1}", 
+				long current_DistributionCount = Common.CDOGroup.GetCurrentDistributionListCount(string.Format("OU={0},{1}", 
 					                                                                                 auth.he_customer[0].Kunde, 
 					                                                                                 auth.he_mandant[0].LDAP_PFAD), 
 					                                                                                 auth.he_customer[0].Kunde);
 
 				// If the maximum limit has been reached, return true.
-				return currrent_DistributionCount >= max_DistributionCount;
+				return current_DistributionCount >= max_DistributionCount;
 			}
 			catch (Exception ex)
 			{
@@ -337,9 +337,9 @@ namespace WebServices
 				this.hl_login.check_logon(ds_user);
 
 
-				string ou=String.Format("CN=\"{0}\", OU={1}, {2}",he_contact.EscapeDnValue(s_displayname), ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
+				string path=String.Format("CN=\"{0}\", OU={1}, {2}",he_contact.EscapeDnValue(s_displayname), ds_user.he_customer[0].Kunde, ds_user.he_mandant[0].LDAP_PFAD);
 				
-				Group dl=Common.CDOGroup.getGroupByPath(ou);
+				Group dl=Common.CDOGroup.getGroupByPath(path);
 
 				DS_DistributionList dls=new DS_DistributionList();
 				

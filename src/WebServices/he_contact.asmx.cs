@@ -311,15 +311,15 @@ namespace WebServices
                 hl_login.check_logon(ds_user);
 					
                 ArrayList userList = CDOContact.findContactByName("OU=" + ds_user.he_customer[0].Kunde + ", " + ds_user.he_mandant[0].LDAP_PFAD, pattern);
-                DS_Contact DS_User = new DS_Contact();					
+                DS_Contact contacts = new DS_Contact();					
                 foreach (string sDS in userList)
                 {                        
-                    DS_Contact.he_contact_listRow crow = DS_User.he_contact_list.Newhe_contact_listRow();
+                    DS_Contact.he_contact_listRow crow = contacts.he_contact_list.Newhe_contact_listRow();
                     crow.displayname = sDS;
-                    DS_User.he_contact_list.Addhe_contact_listRow(crow);					
+                    contacts.he_contact_list.Addhe_contact_listRow(crow);					
                 }
-                DS_User.AcceptChanges();
-                return DS_User;
+                contacts.AcceptChanges();
+                return contacts;
             }
 						
             catch (Exception ex)// fängt jeden Error ab und führt die ensprechenden anweisungen aus	
