@@ -104,20 +104,20 @@ namespace WebServices
 					
 				String multiMandantLogin = System.Configuration.ConfigurationSettings.AppSettings["MultiMandantLogin"];
 				SqlCommand cmdMandanten;
-				SqlCommand cmdCkunden;
+				SqlCommand cmdKunden;
 				SqlCommand cmdUsers;
 				if (multiMandantLogin != null && multiMandantLogin.ToUpper() == "TRUE")
 				{
 					//nur nach Name suchen
 					cmdMandanten = new SqlCommand("SELECT he_mandant.* FROM he_mandant, he_user WHERE he_mandant.Mandant=he_user.Mandant AND he_user.Name=@Name", connection);
-					cmdCkunden =new SqlCommand("SELECT he_customer.* FROM he_customer, he_user WHERE he_customer.Mandant=he_user.Mandant AND he_customer.Kunde=he_user.Kunde AND he_user.Name=@Name AND he_user.Password=@Password AND he_customer.IsDeleted != 1", connection);
+					cmdKunden =new SqlCommand("SELECT he_customer.* FROM he_customer, he_user WHERE he_customer.Mandant=he_user.Mandant AND he_customer.Kunde=he_user.Kunde AND he_user.Name=@Name AND he_user.Password=@Password AND he_customer.IsDeleted != 1", connection);
 					cmdUsers =new SqlCommand("SELECT * FROM he_user, he_customer WHERE  he_user.Mandant=he_Customer.Mandant AND he_user.Kunde = he_customer.Kunde AND he_customer.IsDeleted != 1 AND he_user.Name=@Name AND he_user.Password=@Password", connection);
 				}
 				else
 				{
 					//checke s_Mandant beim Anmelden
 					cmdMandanten = new SqlCommand("SELECT * FROM he_mandant WHERE MANDANT=@Mandant", connection);
-					cmdCkunden =new SqlCommand("SELECT he_customer.* FROM he_customer, he_user WHERE he_customer.Mandant=@Mandant AND he_customer.Mandant=he_user.Mandant AND he_customer.Kunde=he_user.Kunde AND he_user.Name=@Name AND he_user.Password=@Password AND he_customer.IsDeleted != 1", connection);
+					cmdKunden =new SqlCommand("SELECT he_customer.* FROM he_customer, he_user WHERE he_customer.Mandant=@Mandant AND he_customer.Mandant=he_user.Mandant AND he_customer.Kunde=he_user.Kunde AND he_user.Name=@Name AND he_user.Password=@Password AND he_customer.IsDeleted != 1", connection);
 					cmdUsers =new SqlCommand("SELECT * FROM he_user, he_customer WHERE  he_user.Mandant=he_Customer.Mandant AND he_user.Kunde = he_customer.Kunde AND he_customer.IsDeleted != 1 AND he_user.Mandant=@Mandant AND he_user.Name=@Name AND he_user.Password=@Password", connection);
 				}
 				cmdMandanten.Parameters.Add("@Mandant", s_Mandant);
@@ -125,10 +125,10 @@ namespace WebServices
 				SqlDataAdapter daMandanten = new SqlDataAdapter(cmdMandanten);
 				daMandanten.Fill(ds_User.he_mandant);
 
-				cmdCkunden.Parameters.Add("@Mandant", s_Mandant);
-				cmdCkunden.Parameters.Add("@Name", s_Name);
-				cmdCkunden.Parameters.Add("@Password", s_Password);
-				SqlDataAdapter daCustomers = new SqlDataAdapter(cmdCkunden);
+				cmdKunden.Parameters.Add("@Mandant", s_Mandant);
+				cmdKunden.Parameters.Add("@Name", s_Name);
+				cmdKunden.Parameters.Add("@Password", s_Password);
+				SqlDataAdapter daCustomers = new SqlDataAdapter(cmdKunden);
 				daCustomers.Fill(ds_User.he_customer);
 
 				cmdUsers.Parameters.Add("@Mandant", s_Mandant);
@@ -686,15 +686,15 @@ namespace WebServices
 			foreach (DS_User.he_contract_boxesRow row in customerData.he_contract_boxes)
 			{
 				string contractBoxSql = "INSERT INTO he_contract_boxes(Mandant, Kunde, Mailbox_Type, Max_Number, Is_Archiving_Checked, Is_Blackberry_Checked) VALUES (@Mandant, @Kunde, @Mailbox_Type, @Max_Number, @Is_Archiving_Checked, @Is_Blackberry_Checked)";
-				SqlCommand leCmd = new SqlCommand(contractBoxSql, conn);
-				leCmd.Transaction = trans;
-				leCmd.Parameters.Add ("@Mandant", cSelected.Mandant);
-				leCmd.Parameters.Add ("@Kunde", cSelected.Kunde);
-				leCmd.Parameters.Add ("@Mailbox_Type", row.Mailbox_Type);
-				leCmd.Parameters.Add ("@Max_Number", row.Max_Number);
-				leCmd.Parameters.Add ("@Is_Archiving_Checked", row.Is_Archiving_Checked);
-				leCmd.Parameters.Add ("@Is_Blackberry_Checked", row.Is_Blackberry_Checked);
-				leCmd.ExecuteNonQuery();
+				SqlCommand contractBoxCommand = new SqlCommand(contractBoxSql, conn);
+				contractBoxCommand.Transaction = trans;
+				contractBoxCommand.Parameters.Add ("@Mandant", cSelected.Mandant);
+				contractBoxCommand.Parameters.Add ("@Kunde", cSelected.Kunde);
+				contractBoxCommand.Parameters.Add ("@Mailbox_Type", row.Mailbox_Type);
+				contractBoxCommand.Parameters.Add ("@Max_Number", row.Max_Number);
+				contractBoxCommand.Parameters.Add ("@Is_Archiving_Checked", row.Is_Archiving_Checked);
+				contractBoxCommand.Parameters.Add ("@Is_Blackberry_Checked", row.Is_Blackberry_Checked);
+				contractBoxCommand.ExecuteNonQuery();
 			}
 			
 			foreach (DS_User.CustDomainTableRow domainRow in customerData.CustDomainTable)
