@@ -119,7 +119,7 @@ namespace WebServices
 				String sql = "select * from he_user where Mandant=@Mandator and Role>@Role";				
 				SqlCommand cmd = new SqlCommand(sql, connection);
 				cmd.Parameters.Add("@Mandator", ads.he_mandant[0].MANDANT);
-				cmd.Parameters.Add("@Role", (object) 0); // means 'invalid'
+				cmd.Parameters.Add("@Role", UserRoles.init); // means 'invalid'
 				SqlDataAdapter adapter = new SqlDataAdapter(cmd);
 				adapter.Fill(mds.he_User);
 				mds.AcceptChanges();
@@ -747,8 +747,8 @@ namespace WebServices
 				{
 					case LimitServiceTypes.compro24:
 					{
-						long mailboxLimit = CDOUser.getCurrentMailboxCount(string.Format("OU={0},{1}", customer,ads.he_mandant[0].LDAP_PFAD));
-						result = Convert.ToInt32(mailboxLimit);
+						long mailboxCount = CDOUser.getCurrentMailboxCount(string.Format("OU={0},{1}", customer,ads.he_mandant[0].LDAP_PFAD));
+						result = Convert.ToInt32(mailboxCount);
 						break;
 					}
 					case LimitServiceTypes.gateway:
@@ -1024,7 +1024,6 @@ namespace WebServices
 
 		private int GetRemainingMailboxCount(MATStatisticsDataset.StatisticsRow row)
 		{
-			int remaining = -1;
 			long count = -1;
 			try
 			{
@@ -1037,8 +1036,7 @@ namespace WebServices
 			}
 
 			int current = Convert.ToInt32(count);
-			remaining = current >= row.MailboxLimit ? 0 : row.MailboxLimit - current;
-			return remaining;
+			return current >= row.MailboxLimit ? 0 : row.MailboxLimit - current;
 		}
 
 		public static int GetFailedLoginCount(string mandator, string userid)
