@@ -162,9 +162,7 @@ namespace WebServices
 			sqlcmd.Parameters.Add("@MAX_SHAREPOINT",kd.MAX_SHAREPOINT);
 			sqlcmd.Parameters.Add("@MAX_SHAREPOINT_USER",kd.MAX_SHAREPOINT_USER);
 
-			int rowsAffects=0;
-			rowsAffects=sqlcmd.ExecuteNonQuery();
-			return rowsAffects;
+			return sqlcmd.ExecuteNonQuery();
 		}
 		#endregion
 
@@ -202,13 +200,13 @@ namespace WebServices
 
 					UnifiedMessaging um = new UnifiedMessaging();
 					int umNumbersOld = 0;
-					int umNumbersUsed = 0;
-					if (!um.Get_stillFreeNumbers(customerContractData, out umNumbersOld, out umNumbersUsed) && (umNumbersOld > 0))
+					int umNumbersFree = 0;
+					if (!um.Get_stillFreeNumbers(customerContractData, out umNumbersOld, out umNumbersFree) && (umNumbersOld > 0))
 					{
 						throw new Exception("Error getting Um-Information for customer:" + customerContractData.he_customer[0].Kunde);
 					}
 					int umSaveOld = umNumbersOld;
-					if (umNumbersOld- umNumbersUsed > UmNumbersNew)
+					if (umNumbersOld- umNumbersFree > UmNumbersNew)
 					{
 						throw new Exception("Could not modify reservation of Unified Messageing. Too many numbers in use");
 					}
