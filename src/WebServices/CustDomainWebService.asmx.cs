@@ -221,13 +221,13 @@ namespace WebServices
 				selectCommand.Parameters.Add("@Kunde",auth.he_customer[0].Kunde);
 
 				SqlDataAdapter da = new SqlDataAdapter(selectCommand);
-	            DataSet test = new DataSet();
-				da.Fill(test);
+	            DataSet result = new DataSet();
+				da.Fill(result);
 
 				CustDomainDataset.CustDomainTableRow row = ds.CustDomainTable.NewCustDomainTableRow();
-				foreach(DataColumn column in test.Tables[0].Columns)
+				foreach(DataColumn column in result.Tables[0].Columns)
 				{
-					row[column.ColumnName] = test.Tables[0].Rows[0][column.ColumnName];
+					row[column.ColumnName] = result.Tables[0].Rows[0][column.ColumnName];
 				}
 				ds.CustDomainTable.AddCustDomainTableRow(row);
 

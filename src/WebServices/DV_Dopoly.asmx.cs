@@ -389,13 +389,13 @@ namespace WebServices
 				return false;
 
 			// Domain löschen und auf die Antwort warten
-			string requeststring = "";
+			string statuscode = "";
 			string commandstring = "command = DeleteDomain&domain = ";
 			commandstring += EncodeValue(domainname);
 			string resultstring = "";
            
-			requeststring = this.ExecuteDopolyCommand (commandstring , out resultstring);
-			if (requeststring != "CODE=200")
+			statuscode = this.ExecuteDopolyCommand (commandstring , out resultstring);
+			if (statuscode != "CODE=200")
 			{
 				return false;
 			}

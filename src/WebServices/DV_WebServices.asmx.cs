@@ -72,10 +72,10 @@ namespace WebServices
 				{
 					throw new ArgumentException("error reading domain count");
 				}
-				int actSubscriptionCount = checkRead.GetInt32(0);
+				int domainCount = checkRead.GetInt32(0);
 				checkRead.Close();
 
-				if(actSubscriptionCount != 0)
+				if(domainCount != 0)
 				{
 					throw new InvalidOperationException("domain " + custDomain.DV_CustDomainTable[0].DomainName + " already exists!");
 				}
@@ -224,8 +224,8 @@ namespace WebServices
 			try
 			{
 				// get act value from db
-				string GetDate = "SELECT CUSTDOMAINID from he_customerdomain WHERE DOMAINNAME=@CustDomainName";
-				SqlCommand command = new SqlCommand(GetDate, con);
+				string query = "SELECT CUSTDOMAINID from he_customerdomain WHERE DOMAINNAME=@CustDomainName";
+				SqlCommand command = new SqlCommand(query, con);
 				command.Parameters.Add("@CustDomainName", custDomainName);
 
 				SqlDataReader dataReader = command.ExecuteReader();
@@ -1007,8 +1007,8 @@ namespace WebServices
 			try
 			{
 				// get act value from db
-				string GetDate = "SELECT Status from he_customerdomain WHERE CUSTDOMAINID=@CustDomainID";
-				SqlCommand command = new SqlCommand(GetDate, con);
+				string query = "SELECT Status from he_customerdomain WHERE CUSTDOMAINID=@CustDomainID";
+				SqlCommand command = new SqlCommand(query, con);
 				command.Parameters.Add("@CustDomainID", custDomainID);
 
 				SqlDataReader dataReader = command.ExecuteReader();
@@ -1061,12 +1061,12 @@ namespace WebServices
 		{
 			string SPWSURI = shcp.Url;
 
-			Common.IGlobal globality = Common.GlobalConfig.Instance.ConfigData;
+			Common.IGlobal config = Common.GlobalConfig.Instance.ConfigData;
 
 			NetworkCredential nc = new NetworkCredential(
-				globality.SharePoint_Administrator,
-				globality.SharePoint_Password,
-				globality.SharePoint_Server);
+				config.SharePoint_Administrator,
+				config.SharePoint_Password,
+				config.SharePoint_Server);
 
 			CredentialCache cc = new CredentialCache();
 			cc.Add(new Uri(SPWSURI), "Basic", nc);

@@ -99,7 +99,7 @@ namespace WebServices
             Font fontNormal = new Font(
                 FontFactory.GetFont("Times-Roman", 11, Font.NORMAL, new Color(0, 0, 0)));
 
-            Font fontËolderBlue = new Font(
+            Font fontHelveticaBold = new Font(
                 FontFactory.GetFont("Helvetica-Bold", 12, Font.NORMAL, new Color(0, 0, 0)));
 
             Font overTitle2BoldFont = new Font(
@@ -112,7 +112,7 @@ namespace WebServices
                 throw new Exception("Ungültiger Formulartyp");
 
                         
-            Phrase phAuftraggeberRegel = new Phrase(getPdfText(type, 1), fontËolderBlue);
+            Phrase phAuftraggeberRegel = new Phrase(getPdfText(type, 1), fontHelveticaBold);
 
             Phrase phAuftraggeber;
             Phrase phWhois;
@@ -128,13 +128,13 @@ namespace WebServices
             cellAuftraggeberRegel.GrayFill = 0.9f;
             cellAuftraggeberRegel.PaddingBottom = 10f;
 
-			PdfPCell cellSpace = new PdfPCell(phAuftraggeber);
+			PdfPCell cellAuftraggeber = new PdfPCell(phAuftraggeber);
 
 			PdfPTable tableAuftraggeber = new PdfPTable(1);
 			tableAuftraggeber.DefaultCell.Padding = 5;
 			tableAuftraggeber.WidthPercentage = 100;
 			tableAuftraggeber.AddCell(cellAuftraggeberRegel);
-			tableAuftraggeber.AddCell(cellSpace);
+			tableAuftraggeber.AddCell(cellAuftraggeber);
 			tableAuftraggeber.AddCell(phWhois);
 
             document.Add(tableAuftraggeber);
