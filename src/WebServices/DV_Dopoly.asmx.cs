@@ -156,8 +156,8 @@ namespace WebServices
 			commandstring = commandstring + "&fax=" + EncodeValue(cont.Fax);
 
 			string dopstatus = "";
-			string resultstring = commandstring; 
-			dopstatus = this.ExecuteDopolyCommand (resultstring , out resultstring);
+			string resultstring = "";
+			dopstatus = this.ExecuteDopolyCommand (commandstring , out resultstring);
 
 			switch (dopstatus)
 			{

@@ -280,8 +280,7 @@ namespace WebServices
 				updateCom.ExecuteNonQuery();
 				Persistence.returnConnection(con);
 
-				DV_CustDomainDataset custDataSet = new DV_CustDomainDataset();
-				custDataSet = this.GetDomainByID(auth, custDomainID);
+				DV_CustDomainDataset custDataSet = this.GetDomainByID(auth, custDomainID);
 				// insert new task for WEBDOMAIN domain change 
 				HandleModifyDomainCommand Command = new HandleModifyDomainCommand();
 				Command.Action = HandleModifyDomainCommand.ModifyDomainAction.ModifyDomain;
@@ -426,8 +425,7 @@ namespace WebServices
 				updateCom.ExecuteNonQuery();
 				Persistence.returnConnection(con);
 
-				DV_CustDomainDataset custDataSet = new DV_CustDomainDataset();
-				custDataSet = this.GetDomainByID(auth, custDomainID);
+				DV_CustDomainDataset custDataSet = this.GetDomainByID(auth, custDomainID);
 
 				// simple delete of domain if its status is mx_active
 				if (custDataSet.DV_CustDomainTable[0].Status == "mx_active")

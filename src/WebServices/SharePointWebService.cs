@@ -54,7 +54,7 @@ namespace WebServices {
                 site.Language          = Convert.ToUInt32( sharePointReference.Reference[0].LanguageId, 10 );
                 site.Template          = sharePointReference.Reference[0].Template;
 
-                ArrayList users        = ( ArrayList ) site.ExistingUsers;
+                ArrayList users        = site.ExistingUsers;
                 foreach ( SharePointReference.PermissionsRow permissionRow in sharePointReference.Permissions.Rows ) {
                 	  users.Add( string.Format( "{0} {1}", permissionRow.Type, permissionRow.ForUserId ) );
                 }
@@ -247,7 +247,7 @@ namespace WebServices {
 					site.Title              =     sharePointReference.Reference[0].Title;
 					site.Language           =     Convert.ToUInt32( sharePointReference.Reference[0].LanguageId, 10 );
 
-            	    ArrayList users = ( ArrayList ) site.ExistingUsers;
+            	    ArrayList users = site.ExistingUsers;
             	    foreach ( SharePointReference.PermissionsRow permissionRow in sharePointReference.Permissions.Rows ) {
                 	    users.Add( String.Format( "{0} {1}", permissionRow.Type, permissionRow.ForUserId ) );
                     }

@@ -71,8 +71,7 @@ namespace WebServices
             }
             document.Close();
             // Get PDF Content
-            byte[] pdfByteArr = msOutput.ToArray();
-            return pdfByteArr;
+            return msOutput.ToArray();
         }
  
         private static string GetMessage( string id, string language )
@@ -153,9 +152,8 @@ namespace WebServices
         private string AskWhoIs(string sDomain)
         {
             string strResult = "";
-            WhoIsDataSet dsWhois = new WhoIsDataSet();
             WhoisWebService wsWhois = new WhoisWebService();
-            dsWhois = wsWhois.DoWhoisQuery(sDomain.Split('.')[0]);
+            WhoIsDataSet dsWhois = wsWhois.DoWhoisQuery(sDomain.Split('.')[0]);
             if (dsWhois.Whois.Rows.Count > 0)
             {
                 for (int i = 0; i < dsWhois.Whois.Rows.Count; i++)
