@@ -29,8 +29,8 @@ namespace WebServices
 
 		#region Vom Komponenten-Designer generierter Code
 		/// <summary>
-		/// Erforderliche Methode f체r die Designerunterst체tzung.
-		/// Der Inhalt der Methode darf nicht mit dem Code-Editor ge채ndert werden.
+		/// Erforderliche Methode für die Designerunterstützung.
+		/// Der Inhalt der Methode darf nicht mit dem Code-Editor geändert werden.
 		/// </summary>
 		private void InitializeComponent()
 		{
