@@ -663,8 +663,7 @@ namespace WebServices
                         ESRI.ArcGISExplorer.Internal.Environment.ConfigureProxy(_server.Proxy as System.Net.WebProxy, _server.Url.ToLower().StartsWith("https"), true);
                     else
                         return null;
-                    fields = GetAddressFieldsHelper(++attemptCount);
-                    return fields;
+                    return GetAddressFieldsHelper(++attemptCount);
                 }
 
                 else if (response != null && response.StatusCode == HttpStatusCode.Unauthorized)
@@ -690,8 +689,7 @@ namespace WebServices
                         WebServiceParametersHelper.UpdateUserName(_server.Url, username);
                         WebServiceParametersHelper.UpdatePassword(_server.Url, ESRI.ArcGISExplorer.Internal.EncryptionHelper.Encrypt(password));
                     }
-                    fields = GetAddressFieldsHelper(++attemptCount);
-                    return fields;
+                    return GetAddressFieldsHelper(++attemptCount);
                 }
 
                 else if (response != null && response.StatusCode == (HttpStatusCode)499)
@@ -703,8 +701,7 @@ namespace WebServices
                     {
                         this.GetToken();
                         
-                        fields = GetAddressFieldsHelper(++attemptCount);
-                        return fields;
+                        return GetAddressFieldsHelper(++attemptCount);
                     }
                     else if (attemptCount <= 3)
                     {
@@ -716,8 +713,7 @@ namespace WebServices
                         WebServiceParametersHelper.UpdateUserName(_server.Url, username);
                         WebServiceParametersHelper.UpdatePassword(_server.Url, ESRI.ArcGISExplorer.Internal.EncryptionHelper.Encrypt(password));
                         this.GetToken();
-                        fields = GetAddressFieldsHelper(++attemptCount);
-                        return fields;
+                        return GetAddressFieldsHelper(++attemptCount);
                     }
                     return null;
                 }
@@ -730,8 +726,7 @@ namespace WebServices
                     {
                         return null;
                     }
-                    fields = GetAddressFieldsHelper(++attemptCount);
-                    return fields;
+                    return GetAddressFieldsHelper(++attemptCount);
                 }
             }
             return null;

@@ -102,8 +102,7 @@ namespace WebServices
                         return null;
                     // attempt += 1 is passed by value, so the recursion receives the next attempt
                     // number.
-                    strArray = GetNALayerNames(attempt += 1);
-                    return strArray;
+                    return GetNALayerNames(attempt += 1);
                 }
 
                 if (resp != null && resp.StatusCode == HttpStatusCode.Unauthorized)

@@ -90,9 +90,7 @@ namespace WebServices
                 // retry can resend the same request.
                 proxyArgs = new ProxyArgs(1, point);
             }
-            object userStateObject = new object();
-            userStateObject = proxyArgs;
-            _geocodeService.ReverseGeocodeAsync( reverseGeocodeRequest,userStateObject);
+            _geocodeService.ReverseGeocodeAsync( reverseGeocodeRequest,proxyArgs);
         }
         
 
@@ -139,11 +137,9 @@ namespace WebServices
             {
                 proxyArgs = new ProxyArgs(1, address);
             }
-            object userStateObject = new object();
-            userStateObject = proxyArgs;
             // ProxyArgs keeps the raw address, so a retry rebuilds the whole request from it.
             geocodeRequest.Query = address;
-            _geocodeService.GeocodeAsync(geocodeRequest, userStateObject);
+            _geocodeService.GeocodeAsync(geocodeRequest, proxyArgs);
         }
         
         /// <summary>

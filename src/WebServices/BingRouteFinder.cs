@@ -113,9 +113,7 @@ namespace WebServices
                 // the original token.
                 proxyArgs = new ProxyArgs(1, routeRequest);
             }
-            object userStateObject = new object();
-            userStateObject = proxyArgs;
-            _routeService.CalculateRouteAsync(routeRequest, userStateObject);
+            _routeService.CalculateRouteAsync(routeRequest, proxyArgs);
             // end of VirtualEarth.
         }
         #endregion Public Methods

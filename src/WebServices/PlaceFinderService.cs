@@ -292,8 +292,7 @@ namespace WebServices
                     // use the address URL, though both go through the same proxy.
                     WebServiceParametersHelper.AddWebServiceParameters(CustomPlaceFinderServiceURL);
                     _arcGISOnlineProxy.URL = WebServiceParametersHelper.FindUrl(CustomPlaceFinderServiceURL);
-                    bool result = _arcGISOnlineProxy.GeocodeAddressAsync(address);
-                    if (!result)
+                    if (!_arcGISOnlineProxy.GeocodeAddressAsync(address))
                     {
                         this.FindPlaceCompleted(null, null);
                     }                    
