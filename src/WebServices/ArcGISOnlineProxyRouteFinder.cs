@@ -5,7 +5,6 @@ using System.Net;
 using System.Xml.Serialization;
 using System.IO;
 using System.Web;
-using System.Globalization;
 using ESRI.ArcGISExplorer.Geometry;
 using ExplorerCore.DrivingDirections;
 using ESRI.ArcGISExplorer.Internal;
@@ -455,8 +454,8 @@ namespace WebServices
                         {
                             ExplorerCore.DrivingDirections.Point p;
                             p = new ExplorerCore.DrivingDirections.Point();
-                            p.X = (Convert.ToDouble(arrXY[j].x, CultureInfo.InvariantCulture));
-                            p.Y = (Convert.ToDouble(arrXY[j].y, CultureInfo.InvariantCulture));
+                            p.X = arrXY[j].x;
+                            p.Y = arrXY[j].y;
                             arrPoints[j] = p;
                         }
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System;
 using System.Net;
 using WebServices.VirtualEarth.RouteService;
-using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace WebServices
@@ -225,8 +224,8 @@ namespace WebServices
                 {
                     points[counter] = new Point()
                     {
-                        X = Convert.ToDouble(location.Longitude,CultureInfo.InvariantCulture),
-                        Y = Convert.ToDouble(location.Latitude,CultureInfo.InvariantCulture)
+                        X = location.Longitude,
+                        Y = location.Latitude
                     };
                     counter++;
                 }
