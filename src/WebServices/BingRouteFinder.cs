@@ -269,8 +269,8 @@ namespace WebServices
         /// </summary>
         public override void GetToken()
         {
-            BingService bingToken = new BingService();
-            Token = bingToken.Token;
+            BingService bingService = new BingService();
+            Token = bingService.Token;
         }
 
         /// <summary>

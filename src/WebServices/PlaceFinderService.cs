@@ -33,7 +33,7 @@ namespace WebServices
             {
                 if (_arcGISOnlineProxy == null)
                 {
-                    InitiializeArcGISOnlineProxy();
+                    InitializeArcGISOnlineProxy();
                 }
                 // Credentials are looked up by the proxy's current URL, so they belong to
                 // whichever custom service URL was last assigned, not to one fixed account entry.
@@ -43,7 +43,7 @@ namespace WebServices
             {
                 if (_arcGISOnlineProxy == null)
                 {
-                    InitiializeArcGISOnlineProxy();
+                    InitializeArcGISOnlineProxy();
                 }
                 if (_arcGISOnlineProxy != null)
                 {
@@ -61,7 +61,7 @@ namespace WebServices
             {
                 if (_arcGISOnlineProxy == null)
                 {
-                    InitiializeArcGISOnlineProxy();
+                    InitializeArcGISOnlineProxy();
                 }
                 return EncryptionHelper.Decrypt(WebServiceParametersHelper.FindPassword(_arcGISOnlineProxy.URL));
             }
@@ -69,7 +69,7 @@ namespace WebServices
             {
                 if (_arcGISOnlineProxy == null)
                 {
-                    InitiializeArcGISOnlineProxy();
+                    InitializeArcGISOnlineProxy();
                 }
                 if (_arcGISOnlineProxy != null)
                 {
@@ -89,7 +89,7 @@ namespace WebServices
             {
                 if (_arcGISOnlineProxy == null)
                 {
-                    InitiializeArcGISOnlineProxy();
+                    InitializeArcGISOnlineProxy();
                 }
                 // The save setting lives on the proxy instance itself, not in the per-URL
                 // parameter store that holds the user name and password.
@@ -99,7 +99,7 @@ namespace WebServices
             {
                 if (_arcGISOnlineProxy == null)
                 {
-                    InitiializeArcGISOnlineProxy();
+                    InitializeArcGISOnlineProxy();
                 }
                 _arcGISOnlineProxy.SaveCredentials = value;
             }
@@ -109,7 +109,7 @@ namespace WebServices
 
         #region Private Methods
 
-        private void InitiializeArcGISOnlineProxy()
+        private void InitializeArcGISOnlineProxy()
         {
             // Created lazily, and only while the field is null, so each proxy instance has its
             // completion events wired exactly once.
@@ -139,7 +139,7 @@ namespace WebServices
         {
             if (_arcGISOnlineProxy == null)
             {
-                InitiializeArcGISOnlineProxy();
+                InitializeArcGISOnlineProxy();
             }
             // Parameters for the custom URL are added before FindUrl reads them back, so the
             // lookup runs against an entry for this URL.
@@ -177,7 +177,7 @@ namespace WebServices
                 case ServiceProvider.Custom:
                     if (_arcGISOnlineProxy == null)
                     {
-                        InitiializeArcGISOnlineProxy();
+                        InitializeArcGISOnlineProxy();
                     }
                     WebServiceParametersHelper.AddWebServiceParameters(CustomAddressServiceURL);
                     _arcGISOnlineProxy.URL = WebServiceParametersHelper.FindUrl(CustomAddressServiceURL);
@@ -233,7 +233,7 @@ namespace WebServices
                 case ServiceProvider.Custom:
                     if (_arcGISOnlineProxy == null)
                     {
-                        InitiializeArcGISOnlineProxy();
+                        InitializeArcGISOnlineProxy();
                     }
                     WebServiceParametersHelper.AddWebServiceParameters(CustomAddressServiceURL);
                     _arcGISOnlineProxy.URL = WebServiceParametersHelper.FindUrl(CustomAddressServiceURL);
@@ -286,7 +286,7 @@ namespace WebServices
                 case ServiceProvider.Custom:
                     if (_arcGISOnlineProxy == null)
                     {
-                        InitiializeArcGISOnlineProxy();
+                        InitializeArcGISOnlineProxy();
                     }
                     // Place searches use the place finder URL, while address and reverse searches
                     // use the address URL, though both go through the same proxy.
@@ -322,7 +322,7 @@ namespace WebServices
                 case ServiceProvider.Custom:
                     if (_arcGISOnlineProxy == null)
                     {
-                        InitiializeArcGISOnlineProxy();
+                        InitializeArcGISOnlineProxy();
                     }
                     WebServiceParametersHelper.AddWebServiceParameters(CustomPlaceFinderServiceURL);
                     _arcGISOnlineProxy.URL = WebServiceParametersHelper.FindUrl(CustomPlaceFinderServiceURL);
@@ -352,7 +352,7 @@ namespace WebServices
                 case ServiceProvider.Custom:
                     if (_arcGISOnlineProxy == null)
                     {
-                        InitiializeArcGISOnlineProxy();
+                        InitializeArcGISOnlineProxy();
                     }
                     WebServiceParametersHelper.AddWebServiceParameters(CustomAddressServiceURL);
                     _arcGISOnlineProxy.URL = WebServiceParametersHelper.FindUrl(CustomAddressServiceURL);
@@ -379,7 +379,7 @@ namespace WebServices
                 {
                     if (_arcGISOnlineProxy == null)
                     {
-                        InitiializeArcGISOnlineProxy();
+                        InitializeArcGISOnlineProxy();
                     }
                     WebServiceParametersHelper.AddWebServiceParameters(CustomAddressServiceURL);
                     _arcGISOnlineProxy.URL = WebServiceParametersHelper.FindUrl(CustomAddressServiceURL);
