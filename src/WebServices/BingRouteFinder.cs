@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System;
 using System.Net;
 using WebServices.VirtualEarth.RouteService;
-using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace WebServices
@@ -113,9 +112,7 @@ namespace WebServices
                 // the original token.
                 proxyArgs = new ProxyArgs(1, routeRequest);
             }
-            object userStateObject = new object();
-            userStateObject = proxyArgs;
-            _routeService.CalculateRouteAsync(routeRequest, userStateObject);
+            _routeService.CalculateRouteAsync(routeRequest, proxyArgs);
             // end of VirtualEarth.
         }
         #endregion Public Methods
@@ -227,8 +224,8 @@ namespace WebServices
                 {
                     points[counter] = new Point()
                     {
-                        X = Convert.ToDouble(location.Longitude,CultureInfo.InvariantCulture),
-                        Y = Convert.ToDouble(location.Latitude,CultureInfo.InvariantCulture)
+                        X = location.Longitude,
+                        Y = location.Latitude
                     };
                     counter++;
                 }
@@ -272,8 +269,8 @@ namespace WebServices
         /// </summary>
         public override void GetToken()
         {
-            BingService bingToken = new BingService();
-            Token = bingToken.Token;
+            BingService bingService = new BingService();
+            Token = bingService.Token;
         }
 
         /// <summary>
